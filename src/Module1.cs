@@ -9,35 +9,35 @@ internal partial class Module1
 {
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
-    internal static extern unsafe void* AllocateMemory(uint size);
+    internal static unsafe partial void* AllocateMemory(uint size);
 
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
-    internal static extern unsafe void* AllocateArray(uint size);
+    internal static unsafe partial void* AllocateArray(uint size);
 
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
-    internal static extern unsafe void FreeMemory(void* memory);
+    internal static unsafe partial void FreeMemory(void* memory);
 
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
-    internal static extern unsafe void FreeArray(void* memory);
+    internal static unsafe partial void FreeArray(void* memory);
 
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
-    internal static extern unsafe void FreeMemorySized(void* memory, uint size);
+    internal static unsafe partial void FreeMemorySized(void* memory, uint size);
 
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    internal static extern unsafe void* MoveMemory(void* destination, void* source, uint size);
+    internal static unsafe partial void* MoveMemory(void* destination, void* source, uint size);
 
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    internal static extern void ThrowAllocationSizeOverflow();
+    internal static partial void ThrowAllocationSizeOverflow();
 
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    internal static extern void FailAllocation();
+    internal static partial void FailAllocation();
 
     /// <summary>
     /// Change types are matched by reference against the library's static instances; any type not
