@@ -82,7 +82,10 @@ public unsafe class NativeTests
     public void RootsHoldMoveAndFreeManagedObjects()
     {
         Editor editor = Manager.Instance.CreateEditor();
-        int* roots = stackalloc int[] { (int) (IntPtr) GCHandle.Alloc(editor), 0, (int) (IntPtr) GCHandle.Alloc("held") };
+        int* roots = stackalloc int[] { (int) (IntPtr) GCHandle.Alloc(editor), 0, (int) (IntPtr) GCHandle.Alloc("held"), (int) (IntPtr) GCHandle.Alloc(null) };
+        Module1.ResetView((ViewAutoRoot*) (roots + 3), null);
+        Assert.Null(Module1.GetView((ViewRoot*) (roots + 3)));
+        Module1.FreeViewRoot((ViewRoot*) (roots + 3));
         Module1.AssignEditorRoot((EditorAutoRoot*) (roots + 1), (EditorAutoRoot*) roots);
         Assert.Null(Module1.GetEditor((EditorRoot*) roots));
         Assert.Same(editor, Module1.GetEditor((EditorRoot*) (roots + 1)));
@@ -90,7 +93,7 @@ public unsafe class NativeTests
         Module1.FreeEditorRoot((EditorRoot*) roots);
         Module1.FreeEditorRoot((EditorRoot*) (roots + 1));
         Module1.FreeManagedObjectRoot((ManagedObjectRoot*) (roots + 2));
-        Assert.Equal(new[] { 0, 0, 0 }, new[] { roots[0], roots[1], roots[2] });
+        Assert.Equal(new[] { 0, 0, 0, 0 }, new[] { roots[0], roots[1], roots[2], roots[3] });
         Assert.Throws<InvalidOperationException>(() => Module1.GetManagedObject((ManagedObjectRoot*) (roots + 2)));
         Manager.Instance.DestroyEditor(editor);
     }
