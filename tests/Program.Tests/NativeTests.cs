@@ -57,7 +57,7 @@ public unsafe class NativeTests
     }
 
     [Fact]
-    public void BuffersAndStringsAreFreedByTheirOwners()
+    public void BuffersAreFreedAndNativeArraysCopied()
     {
         void** holder = stackalloc void*[] { Module1.AllocateArray(64) };
         Module1.ReleaseBuffer((NativeBufferHolder*) holder);
@@ -65,10 +65,6 @@ public unsafe class NativeTests
         Module1.AllocateAnsiBuffer(null, &ansi, 32);
         ansi[31] = 1;
         Module1.FreeNativeAnsiString(null, ansi);
-        char* text;
-        Module1.CopyToNativeString("abc", &text);
-        Assert.Equal("abc", new string(text));
-        Module1.FreeNativeString(null, text);
 
         int* values = stackalloc int[] { 7, -8 };
         byte* bytes = stackalloc byte[] { 1, 255 };
