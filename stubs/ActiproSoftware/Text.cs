@@ -48,8 +48,6 @@ namespace ActiproSoftware.Text
             EndOffset = endOffset;
         }
 
-        public int Length => EndOffset - StartOffset;
-
         public bool IsDeleted => StartOffset < 0;
 
         public static TextRange FromSpan(int offset, int length)
