@@ -8,23 +8,6 @@ namespace NationalInstruments.CVI.SourceEditor
     /// <summary>The editor's jobs that later issues deliver.</summary>
     internal sealed partial class Editor
     {
-        // Changes, undo and files.
-        internal void StartTextChange(bool disableRealTimeChecking, bool customUndoUnit, int diffStage, int appliedLocally, TextChangeOffsetDelta offsetDelta, bool forceOffsetDelta) => throw new NotImplementedException();
-        internal void CancelTextChange() => throw new NotImplementedException();
-        internal void ApplyTextChange() => throw new NotImplementedException();
-        internal void ApplyEmptyTextChange() => throw new NotImplementedException();
-        internal void StartMergeableTextChangeMode(bool mergeable) => throw new NotImplementedException();
-        internal void StopMergeableTextChangeMode() => throw new NotImplementedException();
-        internal int NumMergeableTextChanges => throw new NotImplementedException();
-        internal bool Undo() => throw new NotImplementedException();
-        internal bool Redo() => throw new NotImplementedException();
-        internal bool CanUndo() => throw new NotImplementedException();
-        internal bool CanRedo() => throw new NotImplementedException();
-        internal void ClearUndoHistory() => throw new NotImplementedException();
-        internal void SaveFile(string fileName, string fileFormat, bool asCopy) => throw new NotImplementedException();
-        internal int ContentsCodepage { get => throw new NotImplementedException(); set => throw new NotImplementedException(); }
-        internal bool IsModified { get => throw new NotImplementedException(); set => throw new NotImplementedException(); }
-
         // Selection, views, zoom, scrolling and edit actions.
         internal void SetSelection(TextPositionRange range, SelectionType selectionType, SelectedTextColoring coloring, ViewPlacement placement) => throw new NotImplementedException();
         internal void SetSelection(TextPositionRange range, SelectionType selectionType, SelectedTextColoring coloring, IEditorView view) => throw new NotImplementedException();

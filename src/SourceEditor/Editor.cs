@@ -7,8 +7,8 @@ namespace NationalInstruments.CVI.SourceEditor
 
     /// <summary>
     /// One source editor over a document. Lines and characters are 0-based; GetText and
-    /// GetLinesText join lines with \r\n. Each edit is its own change: the views' handlers hear of
-    /// it and the parse-request dispatcher tokenizes the new snapshot.
+    /// GetLinesText join lines with \r\n. The views' handlers hear of each applied change and the
+    /// parse-request dispatcher tokenizes the new snapshot.
     /// </summary>
     internal sealed partial class Editor
     {
@@ -133,17 +133,26 @@ namespace NationalInstruments.CVI.SourceEditor
             Replace(offset, length, text);
         }
 
-        private void Replace(int offset, int length, string text)
+        /// <summary>An edit of the open change, or a change of its own when none is open.</summary>
+        private void Replace(int offset, int length, string text, ITextChangeType type = null)
         {
+            TextChange change = openChange ?? new TextChange { Type = type };
             bool invalid = text.IndexOf('\0') >= 0;
-            document.ReplaceText(offset, length, invalid ? text.Replace('\0', ' ') : text);
-            invalidCharsReplaced = invalid;
-            if (Handlers != null)
+            change.Edits.Add(ReplaceText(offset, length, invalid ? text.Replace('\0', ' ') : text));
+            change.InvalidCharsReplaced |= invalid;
+            if (change != openChange)
             {
-                Handlers.OnTextChanged(null, 0, 0);
+                Apply(change);
             }
-            ITextSnapshot snapshot = Snapshot;
-            Manager.Instance.RequestParse(() => Parse(snapshot));
+        }
+
+        /// <summary>Every change of the document's text goes through here.</summary>
+        private TextEdit ReplaceText(int offset, int length, string text)
+        {
+            string old = Snapshot.GetText(LineTerminator.Newline);
+            document.ReplaceText(offset, length, text);
+            int inserted = Snapshot.Length - old.Length + length;
+            return new TextEdit { Offset = offset, Removed = old.Substring(offset, length), Inserted = Snapshot.GetText(LineTerminator.Newline).Substring(offset, inserted) };
         }
 
         private void Parse(ITextSnapshot snapshot)

@@ -11,6 +11,8 @@ internal unsafe delegate Result TextCall(char* text, int length);
 internal sealed unsafe class NativeEditor : IDisposable
 {
     public readonly SourceEditorHandle* Handle;
+    public string Heard = string.Empty;
+    private EditorEventHandlers.TextChangedCallback callback;
 
     public NativeEditor(string text = null)
     {
@@ -44,6 +46,19 @@ internal sealed unsafe class NativeEditor : IDisposable
     public Result Append(string text)
     {
         return Call(text, (p, n) => Module1.AppendLines(Handle, p, n));
+    }
+
+    /// <summary>Hears each applied change as the host does, through the handlers that CreateView keeps.</summary>
+    public void Listen()
+    {
+        callback = (kind, diffStage, appliedLocally) => Heard += kind + " " + diffStage + " " + appliedLocally + ";";
+        EditorCallbacks callbacks = new EditorCallbacks { textChanged = Marshal.GetFunctionPointerForDelegate(callback) };
+        Editor.Handlers = new EditorEventHandlers(&callbacks);
+    }
+
+    public void Start(TextChangeInfo info = default)
+    {
+        Assert.Equal(Result.Success, Module1.StartTextChange(Handle, &info));
     }
 
     public static Result Call(string text, TextCall call)

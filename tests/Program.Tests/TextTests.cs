@@ -135,18 +135,13 @@ public unsafe class TextTests
     [Fact]
     public void HandlersPassEachChangesKindToTheHost()
     {
-        string heard = string.Empty;
-        EditorEventHandlers.TextChangedCallback callback = (kind, diffStage, appliedLocally) => heard += kind + " " + diffStage + " " + appliedLocally + ";";
-        EditorCallbacks callbacks = new EditorCallbacks { textChanged = Marshal.GetFunctionPointerForDelegate(callback) };
         using (NativeEditor editor = new NativeEditor("a"))
         {
-            // What CreateView does with the handlers, short of the WPF view.
-            editor.Editor.Handlers = new EditorEventHandlers(&callbacks);
+            editor.Listen();
             editor.Append("b");
             editor.Editor.Handlers.OnTextChanged(TextChangeTypes.Paste, 3, 1);
-            Assert.Equal("None 0 0;Paste 3 1;", heard);
+            Assert.Equal("None 0 0;Paste 3 1;", editor.Heard);
         }
-        GC.KeepAlive(callback);
     }
 
     [Fact]
