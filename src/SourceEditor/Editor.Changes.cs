@@ -184,13 +184,17 @@ namespace NationalInstruments.CVI.SourceEditor
             }
         }
 
-        /// <summary>Tells the view's handlers and, with real-time checking, the parse-request dispatcher.</summary>
+        /// <summary>Tells the view, its handlers and, with real-time checking, the parse-request dispatcher.</summary>
         private void Announce(ITextChangeType type, int diffStage, int appliedLocally, bool realTimeChecking)
         {
             IsModified = true;
             if (Handlers != null)
             {
                 Handlers.OnTextChanged(type, diffStage, appliedLocally);
+            }
+            if (visual != null)
+            {
+                ShowText();
             }
             if (realTimeChecking)
             {

@@ -8,32 +8,6 @@ namespace NationalInstruments.CVI.SourceEditor
     /// <summary>The editor's jobs that later issues deliver.</summary>
     internal sealed partial class Editor
     {
-        // Selection, views, zoom, scrolling and edit actions.
-        internal void SetSelection(TextPositionRange range, SelectionType selectionType, SelectedTextColoring coloring, ViewPlacement placement) => throw new NotImplementedException();
-        internal void SetSelection(TextPositionRange range, SelectionType selectionType, SelectedTextColoring coloring, IEditorView view) => throw new NotImplementedException();
-        internal void CaptureSelectionState(ViewPlacement placement) => throw new NotImplementedException();
-        internal void RestoreSelectionState(ViewPlacement placement) => throw new NotImplementedException();
-        internal void DiscardSelectionState(ViewPlacement placement) => throw new NotImplementedException();
-        internal TextPositionRange GetSelectionPositionRangeForLine(ViewPlacement placement, int line) => throw new NotImplementedException();
-        internal string GetSelectedText() => throw new NotImplementedException();
-        internal void ReplaceSelectedText(string text) => throw new NotImplementedException();
-        internal void SetActiveView(ViewPlacement placement) => throw new NotImplementedException();
-        internal bool IsViewPlacementExistent(ViewPlacement placement) => throw new NotImplementedException();
-        internal TextPosition GetFirstVisiblePositionInView(ViewPlacement placement) => throw new NotImplementedException();
-        internal TextPosition GetLastVisiblePositionInView(ViewPlacement placement) => throw new NotImplementedException();
-        internal double SplitPercentage { get => throw new NotImplementedException(); set => throw new NotImplementedException(); }
-        internal void ExecuteEditActionCommand(string command) => throw new NotImplementedException();
-        internal SourceLocationType GetHitTestResult(bool relativeToView, int x, int y, out TextPosition position, out bool exact) => throw new NotImplementedException();
-        internal void SetVisibility(bool visible) => throw new NotImplementedException();
-        internal double ZoomLevel { get => throw new NotImplementedException(); set => throw new NotImplementedException(); }
-        internal void ZoomInByDefaultIncrement() => throw new NotImplementedException();
-        internal void ZoomOutByDefaultIncrement() => throw new NotImplementedException();
-        internal void ScrollToCaret() => throw new NotImplementedException();
-        internal System.Windows.Rect GetCaretRect() => throw new NotImplementedException();
-        internal void ScrollVerticallyByMouseWheelUnits(int units) => throw new NotImplementedException();
-        internal System.Windows.Media.Visual CreateView(EditorEventHandlers handlers) => throw new NotImplementedException();
-        internal void DestroyView() => throw new NotImplementedException();
-
         // Markers and highlights.
         internal void ExcludeLines(int firstLine, int lineCount) => throw new NotImplementedException();
         internal void UnExcludeLines(int firstLine, int lineCount) => throw new NotImplementedException();

@@ -121,7 +121,7 @@ namespace NationalInstruments.CVI.SourceEditor
         /// <summary>Closes the editor's sessions and view.</summary>
         internal void Close()
         {
-            Handlers = null;
+            DestroyView();
         }
 
         private void Edit(int offset, int length, string text)
@@ -152,6 +152,7 @@ namespace NationalInstruments.CVI.SourceEditor
             string old = Snapshot.GetText(LineTerminator.Newline);
             document.ReplaceText(offset, length, text);
             int inserted = Snapshot.Length - old.Length + length;
+            MoveWithText(offset, length, inserted);
             return new TextEdit { Offset = offset, Removed = old.Substring(offset, length), Inserted = Snapshot.GetText(LineTerminator.Newline).Substring(offset, inserted) };
         }
 

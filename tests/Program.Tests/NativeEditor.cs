@@ -43,6 +43,20 @@ internal sealed unsafe class NativeEditor : IDisposable
         }
     }
 
+    public string Selected => Take(p => Module1.GetSelectedText(Handle, (char**) p));
+
+    /// <summary>Selects in the active view, as the host's three-argument SetSelection does.</summary>
+    public void Select(int startLine, int startCharacter, int endLine, int endCharacter, SelectionType type = SelectionType.Stream)
+    {
+        TextRange range = new TextRange { start = new Position { line = startLine, character = startCharacter }, end = new Position { line = endLine, character = endCharacter } };
+        Assert.Equal(Result.Success, Module1.SetSelection(Handle, &range, type, SelectedTextColoring.Normal));
+    }
+
+    public Result Act(string command)
+    {
+        return Call(command, (p, n) => Module1.ExecuteEditActionCommand(Handle, p));
+    }
+
     public Result Append(string text)
     {
         return Call(text, (p, n) => Module1.AppendLines(Handle, p, n));

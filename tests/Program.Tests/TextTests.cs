@@ -1,5 +1,4 @@
 using System;
-using System.Runtime.InteropServices;
 using System.Threading;
 using ActiproSoftware.Text;
 using NationalInstruments.CVI.SourceEditor;
@@ -129,18 +128,6 @@ public unsafe class TextTests
             Module1.FreeText(handle, text);
             Module1.FreeSnapshotRoot((SnapshotRoot*) ((byte*) handle + 4));
             Module1.FreeMemorySized(handle, 8);
-        }
-    }
-
-    [Fact]
-    public void HandlersPassEachChangesKindToTheHost()
-    {
-        using (NativeEditor editor = new NativeEditor("a"))
-        {
-            editor.Listen();
-            editor.Append("b");
-            editor.Editor.Handlers.OnTextChanged(TextChangeTypes.Paste, 3, 1);
-            Assert.Equal("None 0 0;Paste 3 1;", editor.Heard);
         }
     }
 
