@@ -8,32 +8,6 @@ namespace NationalInstruments.CVI.SourceEditor
     /// <summary>The editor's jobs that later issues deliver.</summary>
     internal sealed partial class Editor
     {
-        // Markers and highlights.
-        internal void ExcludeLines(int firstLine, int lineCount) => throw new NotImplementedException();
-        internal void UnExcludeLines(int firstLine, int lineCount) => throw new NotImplementedException();
-        internal void ClearExclusions() => throw new NotImplementedException();
-        internal bool IsLineExcluded(int line) => throw new NotImplementedException();
-        internal bool HasExcludedLines() => throw new NotImplementedException();
-        internal void AddBreakpoint(int line, bool enabled, bool conditional, string tooltip) => throw new NotImplementedException();
-        internal void RemoveAllBreakpoints() => throw new NotImplementedException();
-        internal void StartBreakpointsBatchOperation() => throw new NotImplementedException();
-        internal void EndBreakpointsBatchOperation() => throw new NotImplementedException();
-        internal void AddErrorIndicator(int line, int character, string message, ErrorIndicatorKind kind) => throw new NotImplementedException();
-        internal void RemoveAllErrorIndicators() => throw new NotImplementedException();
-        internal void StartErrorIndicatorBatchOperation() => throw new NotImplementedException();
-        internal void EndErrorIndicatorBatchOperation() => throw new NotImplementedException();
-        internal void SetBookmark(int line, bool set) => throw new NotImplementedException();
-        internal bool HasBookmark(int line) => throw new NotImplementedException();
-        internal void RemoveAllBookmarks() => throw new NotImplementedException();
-        internal void StartBookmarksBatchOperation() => throw new NotImplementedException();
-        internal void EndBookmarksBatchOperation() => throw new NotImplementedException();
-        internal void SetCurrentExecutionStatement(TextPositionRange range, bool scrollIntoView) => throw new NotImplementedException();
-        internal void ClearCurrentExecutionStatement() => throw new NotImplementedException();
-        internal void SetErrorAndWarningHighlight(TextPositionRange range, bool isError) => throw new NotImplementedException();
-        internal void ClearErrorAndWarningHighlight() => throw new NotImplementedException();
-        internal void SetWordHighlight(string word) => throw new NotImplementedException();
-        internal void SetSemanticHighlight(SemanticHighlightRangesCollection rangesByLine, string styleName) => throw new NotImplementedException();
-
         // Sessions and printing.
         internal bool IsAutoCompletionSessionOpen => throw new NotImplementedException();
         internal bool IsPrototypeSessionOpen => throw new NotImplementedException();

@@ -16,7 +16,7 @@ namespace NationalInstruments.CVI.SourceEditor
     {
         private const double ZoomIncrement = 0.25;
         private const int LinesPerWheelUnit = 3;
-        private readonly EditorView[] views = { new EditorView(), new EditorView() };
+        internal EditorView[] Views { get; } = { new EditorView(), new EditorView() };
         private readonly EditorView[] savedSelections = new EditorView[2];
         private ViewPlacement activeView;
 
@@ -28,11 +28,11 @@ namespace NationalInstruments.CVI.SourceEditor
 
         internal double ZoomLevel { get; set; } = 1;
 
-        private EditorView ActiveView => views[(int) activeView];
+        private EditorView ActiveView => Views[(int) activeView];
 
         internal void SetSelection(TextPositionRange range, SelectionType selectionType, SelectedTextColoring coloring, ViewPlacement placement)
         {
-            SetSelection(range, selectionType, coloring, views[(int) placement]);
+            SetSelection(range, selectionType, coloring, Views[(int) placement]);
         }
 
         /// <summary>A null view is the active one.</summary>
@@ -48,14 +48,14 @@ namespace NationalInstruments.CVI.SourceEditor
         /// <summary>Keeps the view's selection and scroll position, one saved state a view.</summary>
         internal void CaptureSelectionState(ViewPlacement placement)
         {
-            savedSelections[(int) placement] = CopySelectionState(views[(int) placement], new EditorView());
+            savedSelections[(int) placement] = CopySelectionState(Views[(int) placement], new EditorView());
         }
 
         internal void RestoreSelectionState(ViewPlacement placement)
         {
             if (savedSelections[(int) placement] != null)
             {
-                CopySelectionState(savedSelections[(int) placement], views[(int) placement]);
+                CopySelectionState(savedSelections[(int) placement], Views[(int) placement]);
             }
         }
 
@@ -68,7 +68,7 @@ namespace NationalInstruments.CVI.SourceEditor
         internal TextPositionRange GetSelectionPositionRangeForLine(ViewPlacement placement, int line)
         {
             TextSnapshotLine text = Lines[line];
-            foreach (TextRange range in SelectedRanges(views[(int) placement]))
+            foreach (TextRange range in SelectedRanges(Views[(int) placement]))
             {
                 int start = Math.Max(range.StartOffset, text.StartOffset);
                 int end = Math.Min(range.EndOffset, text.EndOffset);
@@ -108,19 +108,19 @@ namespace NationalInstruments.CVI.SourceEditor
         /// <summary>The start of the view's first visible line.</summary>
         internal TextPosition GetFirstVisiblePositionInView(ViewPlacement placement)
         {
-            return new TextPosition(views[(int) placement].FirstVisibleLine, 0, false);
+            return new TextPosition(Views[(int) placement].FirstVisibleLine, 0, false);
         }
 
         /// <summary>The end of the view's last visible line, partly shown lines included.</summary>
         internal TextPosition GetLastVisiblePositionInView(ViewPlacement placement)
         {
-            int line = Math.Min(views[(int) placement].FirstVisibleLine + VisibleLineCount(placement) - 1, Lines.Count - 1);
+            int line = Math.Min(Views[(int) placement].FirstVisibleLine + VisibleLineCount(placement) - 1, Lines.Count - 1);
             return new TextPosition(line, Lines[line].Text.Length, false);
         }
 
         internal void SetVisibility(bool visible)
         {
-            foreach (EditorView view in views)
+            foreach (EditorView view in Views)
             {
                 view.IsVisible = visible;
             }
@@ -363,7 +363,7 @@ namespace NationalInstruments.CVI.SourceEditor
         {
             bool stayBefore = openChange != null && openChange.OffsetDelta == TextChangeOffsetDelta.StayBefore;
             Func<int, int> move = at => at > offset + removed || (at == offset + removed && !(removed == 0 && stayBefore)) ? at + inserted - removed : Math.Min(at, offset);
-            foreach (EditorView view in views.Concat(savedSelections).Where(view => view != null))
+            foreach (EditorView view in Views.Concat(savedSelections).Where(view => view != null))
             {
                 view.SelectionAnchor = move(view.SelectionAnchor);
                 view.Caret = move(view.Caret);

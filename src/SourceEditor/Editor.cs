@@ -2,6 +2,7 @@ namespace NationalInstruments.CVI.SourceEditor
 {
     using System;
     using System.Collections.Generic;
+    using System.Linq;
     using ActiproSoftware.Text;
     using ActiproSoftware.Text.Implementation;
 
@@ -150,10 +151,13 @@ namespace NationalInstruments.CVI.SourceEditor
         private TextEdit ReplaceText(int offset, int length, string text)
         {
             string old = Snapshot.GetText(LineTerminator.Newline);
+            TextPosition at = Snapshot.OffsetToPosition(offset);
             document.ReplaceText(offset, length, text);
             int inserted = Snapshot.Length - old.Length + length;
+            TextEdit edit = new TextEdit { Offset = offset, Removed = old.Substring(offset, length), Inserted = Snapshot.GetText(LineTerminator.Newline).Substring(offset, inserted) };
             MoveWithText(offset, length, inserted);
-            return new TextEdit { Offset = offset, Removed = old.Substring(offset, length), Inserted = Snapshot.GetText(LineTerminator.Newline).Substring(offset, inserted) };
+            MoveMarkers(at, edit.Removed.Count(c => c == '\n'), edit.Inserted.Count(c => c == '\n'));
+            return edit;
         }
 
         private void Parse(ITextSnapshot snapshot)

@@ -2,6 +2,8 @@
 // not the control. It draws nothing; it keeps what a view shows and the metrics it would draw with.
 namespace ActiproSoftware.Windows.Controls.SyntaxEditor
 {
+    using System.Collections.Generic;
+
     /// <summary>A view of the editor.</summary>
     public interface IEditorView
     {
@@ -25,6 +27,15 @@ namespace ActiproSoftware.Windows.Controls.SyntaxEditor
         public bool InactiveSelection;
         public int FirstVisibleLine;
         public bool IsVisible = true;
+
+        /// <summary>How many times each margin was redrawn, by name.</summary>
+        public readonly Dictionary<string, int> MarginRefreshes = new Dictionary<string, int>();
+
+        public void RefreshMargin(string margin)
+        {
+            MarginRefreshes.TryGetValue(margin, out int count);
+            MarginRefreshes[margin] = count + 1;
+        }
     }
 
     /// <summary>The clipboard's stand-in: one text for the whole process.</summary>
