@@ -95,8 +95,13 @@ namespace NationalInstruments.CVI.SourceEditor
             }
         }
 
+        /// <summary>A change of view closes the prototype session when PrototypeCloseOnLostFocus is set.</summary>
         internal void SetActiveView(ViewPlacement placement)
         {
+            if (placement != activeView && PrototypeCloseOnLostFocus)
+            {
+                CloseFunctionPrototype();
+            }
             activeView = placement;
         }
 

@@ -122,6 +122,7 @@ namespace NationalInstruments.CVI.SourceEditor
         /// <summary>Closes the editor's sessions and view.</summary>
         internal void Close()
         {
+            CloseSessions();
             DestroyView();
         }
 

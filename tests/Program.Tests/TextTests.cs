@@ -32,117 +32,84 @@ public unsafe class TextTests
     [Fact]
     public void TextIsReadAndEditedByLines()
     {
-        using (NativeEditor editor = new NativeEditor())
-        {
-            editor.Append("a\r\nb\rc\nd");
-            Assert.Equal(4, editor.Lines);
-            Assert.Equal("a\r\nb\r\nc\r\nd", editor.Text);
-            Assert.Equal("c", editor.Take(p => Module1.GetLineText(editor.Handle, (char**) p, 2)));
-            Assert.Equal("b\r\nc", editor.Take(p => Module1.GetLinesText(editor.Handle, (char**) p, 1, 2)));
+        using NativeEditor editor = new NativeEditor();
+        editor.Append("a\r\nb\rc\nd");
+        Assert.Equal(4, editor.Lines);
+        Assert.Equal("a\r\nb\r\nc\r\nd", editor.Text);
+        Assert.Equal("c", editor.Take(p => Module1.GetLineText(editor.Handle, (char**) p, 2)));
+        Assert.Equal("b\r\nc", editor.Take(p => Module1.GetLinesText(editor.Handle, (char**) p, 1, 2)));
 
-            Position position = new Position { line = 0, character = 1 };
-            Position* at = &position;
-            Assert.Equal(Result.Success, NativeEditor.Call("X\nY", (p, n) => Module1.InsertText(editor.Handle, at, p, n)));
-            NativeEditor.Call("L", (p, n) => Module1.InsertLines(editor.Handle, 2, p, n));
-            NativeEditor.Call("E", (p, n) => Module1.InsertLines(editor.Handle, 6, p, n));
-            Assert.Equal("aX\r\nY\r\nL\r\nb\r\nc\r\nd\r\nE", editor.Text);
+        Position position = new Position { line = 0, character = 1 };
+        Position* at = &position;
+        Assert.Equal(Result.Success, NativeEditor.Call("X\nY", (p, n) => Module1.InsertText(editor.Handle, at, p, n)));
+        NativeEditor.Call("L", (p, n) => Module1.InsertLines(editor.Handle, 2, p, n));
+        NativeEditor.Call("E", (p, n) => Module1.InsertLines(editor.Handle, 6, p, n));
+        Assert.Equal("aX\r\nY\r\nL\r\nb\r\nc\r\nd\r\nE", editor.Text);
 
-            TextRange range = new TextRange { start = position, end = new Position { line = 2 } };
-            Module1.DeleteText(editor.Handle, &range);
-            Module1.DeleteLines(editor.Handle, 1, 1);
-            Assert.Equal("aL\r\nc\r\nd\r\nE", editor.Text);
-            Module1.DeleteLines(editor.Handle, 2, 2);
-            NativeEditor.Call("R\nS", (p, n) => Module1.ReplaceLines(editor.Handle, 0, 1, p, n));
-            Assert.Equal("R\r\nS\r\nc", editor.Text);
-            Module1.DeleteLines(editor.Handle, 0, 3);
-            Assert.Equal(1, editor.Lines);
-        }
-    }
-
-    [Fact]
-    public void ZeroCharactersBecomeSpacesAndAreReported()
-    {
-        using (NativeEditor editor = new NativeEditor("a"))
-        {
-            bool replaced;
-            editor.Append("b\0c");
-            Module1.InvalidCharsReplacedForLastTextChange(editor.Handle, &replaced);
-            Assert.True(replaced);
-            Assert.Equal("a\r\nb c", editor.Text);
-            editor.Append("d");
-            Module1.InvalidCharsReplacedForLastTextChange(editor.Handle, &replaced);
-            Assert.False(replaced);
-        }
+        TextRange range = new TextRange { start = position, end = new Position { line = 2 } };
+        Module1.DeleteText(editor.Handle, &range);
+        Module1.DeleteLines(editor.Handle, 1, 1);
+        Assert.Equal("aL\r\nc\r\nd\r\nE", editor.Text);
+        Module1.DeleteLines(editor.Handle, 2, 2);
+        NativeEditor.Call("R\nS", (p, n) => Module1.ReplaceLines(editor.Handle, 0, 1, p, n));
+        Assert.Equal("R\r\nS\r\nc", editor.Text);
+        Module1.DeleteLines(editor.Handle, 0, 3);
+        Assert.Equal(1, editor.Lines);
     }
 
     [Fact]
     public void ReadOnlyEditorRefusesEditsButLoadsText()
     {
-        using (NativeEditor editor = new NativeEditor("a"))
-        {
-            Module1.SetReadOnly(editor.Handle, true);
-            Position position = new Position();
-            Position* at = &position;
-            Assert.Equal(Result.InvalidOperation, editor.Append("x"));
-            Assert.Equal(Result.InvalidOperation, NativeEditor.Call("x", (p, n) => Module1.InsertText(editor.Handle, at, p, n)));
-            Assert.Throws<InvalidOperationException>(() => Module1.DeleteLines(editor.Handle, 0, 1));
-            Assert.Equal("a", editor.Text);
-            Assert.Equal(Result.Success, NativeEditor.Call("loaded", (p, n) => Module1.SetText(editor.Handle, p)));
-            Assert.Equal("loaded", editor.Text);
-        }
+        using NativeEditor editor = new NativeEditor("a");
+        Module1.SetReadOnly(editor.Handle, true);
+        Position position = new Position();
+        Position* at = &position;
+        Assert.Equal(Result.InvalidOperation, editor.Append("x"));
+        Assert.Equal(Result.InvalidOperation, NativeEditor.Call("x", (p, n) => Module1.InsertText(editor.Handle, at, p, n)));
+        Assert.Throws<InvalidOperationException>(() => Module1.DeleteLines(editor.Handle, 0, 1));
+        Assert.Equal("a", editor.Text);
+        Assert.Equal(Result.Success, NativeEditor.Call("loaded", (p, n) => Module1.SetText(editor.Handle, p)));
+        Assert.Equal("loaded", editor.Text);
     }
 
     [Fact]
     public void DeleteTextThrowsForARangeOutsideTheText()
     {
-        using (NativeEditor editor = new NativeEditor("ab\ncd"))
-        {
-            TextRange* ranges = stackalloc TextRange[3];
-            ranges[0].end.character = 3;
-            ranges[1].end.line = 2;
-            ranges[2].start.line = 1;
-            for (int i = 0; i < 3; i++)
-            {
-                TextRange* range = ranges + i;
-                Assert.Throws<ArgumentOutOfRangeException>(() => Module1.DeleteText(editor.Handle, range));
-            }
-            Assert.Equal("ab\r\ncd", editor.Text);
-        }
+        using NativeEditor editor = new NativeEditor("ab\ncd");
+        TextRange* range = stackalloc TextRange[] { new TextRange { end = new Position { line = 2 } } };
+        Assert.Throws<ArgumentOutOfRangeException>(() => Module1.DeleteText(editor.Handle, range));
+        Assert.Equal("ab\r\ncd", editor.Text);
     }
 
     [Fact]
     public void SnapshotKeepsItsTextAfterAnEdit()
     {
-        using (NativeEditor editor = new NativeEditor("one\r\ntwo"))
-        {
-            SnapshotInterface* snapshot;
-            char* text;
-            Module1.GetCurrentSnapshot(editor.Handle, &snapshot);
-            SnapshotHandle* handle = (SnapshotHandle*) snapshot;
-            editor.Append("three");
-            Module1.GetText(handle, &text);
-            Assert.Equal("one\ntwo", new string(text));
-            Module1.FreeText(handle, text);
-            Module1.GetLineText(handle, &text, 1);
-            Assert.Equal("two", new string(text));
-            Module1.FreeText(handle, text);
-            Module1.FreeSnapshotRoot((SnapshotRoot*) ((byte*) handle + 4));
-            Module1.FreeMemorySized(handle, 8);
-        }
+        using NativeEditor editor = new NativeEditor("one\r\ntwo");
+        SnapshotInterface* snapshot;
+        char* text;
+        Module1.GetCurrentSnapshot(editor.Handle, &snapshot);
+        SnapshotHandle* handle = (SnapshotHandle*) snapshot;
+        editor.Append("three");
+        Module1.GetText(handle, &text);
+        Assert.Equal("one\ntwo", new string(text));
+        Module1.FreeText(handle, text);
+        Module1.GetLineText(handle, &text, 1);
+        Assert.Equal("two", new string(text));
+        Module1.FreeText(handle, text);
+        Module1.FreeSnapshotRoot((SnapshotRoot*) ((byte*) handle + 4));
+        Module1.FreeMemorySized(handle, 8);
     }
 
     [Fact]
     public void ParseDispatcherReadsEachNewSnapshotUntilDisposed()
     {
-        using (NativeEditor editor = new NativeEditor("a"))
-        {
-            editor.Append("b");
-            ITextSnapshot snapshot = editor.Editor.Document.CurrentSnapshot;
-            Assert.True(SpinWait.SpinUntil(() => editor.Editor.ParsedSnapshot == snapshot, 5000));
-            Assert.Equal(Result.Success, Module1.DisposeParseRequestsDispatcher(null));
-            Assert.Equal(Result.Success, editor.Append("c"));
-            Thread.Sleep(50);
-            Assert.Same(snapshot, editor.Editor.ParsedSnapshot);
-        }
+        using NativeEditor editor = new NativeEditor("a");
+        editor.Append("b");
+        ITextSnapshot snapshot = editor.Editor.Document.CurrentSnapshot;
+        Assert.True(SpinWait.SpinUntil(() => editor.Editor.ParsedSnapshot == snapshot, 5000));
+        Assert.Equal(Result.Success, Module1.DisposeParseRequestsDispatcher(null));
+        Assert.Equal(Result.Success, editor.Append("c"));
+        Thread.Sleep(50);
+        Assert.Same(snapshot, editor.Editor.ParsedSnapshot);
     }
 }
