@@ -198,6 +198,7 @@ namespace NationalInstruments.CVI.SourceEditor
             }
             if (realTimeChecking)
             {
+                tokenCache = null;
                 ITextSnapshot snapshot = Snapshot;
                 Manager.Instance.RequestParse(() => Parse(snapshot));
             }

@@ -128,11 +128,16 @@ namespace NationalInstruments.CVI.SourceEditor
 
         private void Edit(int offset, int length, string text)
         {
+            CheckWritable();
+            Replace(offset, length, text);
+        }
+
+        private void CheckWritable()
+        {
             if (ReadOnly)
             {
                 throw new InvalidOperationException("The editor is read-only.");
             }
-            Replace(offset, length, text);
         }
 
         /// <summary>An edit of the open change, or a change of its own when none is open.</summary>
@@ -159,11 +164,6 @@ namespace NationalInstruments.CVI.SourceEditor
             MoveWithText(offset, length, inserted);
             MoveMarkers(at, edit.Removed.Count(c => c == '\n'), edit.Inserted.Count(c => c == '\n'));
             return edit;
-        }
-
-        private void Parse(ITextSnapshot snapshot)
-        {
-            ParsedSnapshot = snapshot;
         }
     }
 }

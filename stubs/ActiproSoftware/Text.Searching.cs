@@ -16,4 +16,22 @@ namespace ActiproSoftware.Text.Searching
     {
         IList<ISearchResult> Results { get; }
     }
+
+    public sealed class SearchResult : ISearchResult
+    {
+        public SearchResult(TextSnapshotRange findSnapshotRange, TextSnapshotRange replaceSnapshotRange)
+        {
+            FindSnapshotRange = findSnapshotRange;
+            ReplaceSnapshotRange = replaceSnapshotRange;
+        }
+
+        public TextSnapshotRange FindSnapshotRange { get; }
+
+        public TextSnapshotRange ReplaceSnapshotRange { get; }
+    }
+
+    public sealed class SearchResultSet : ISearchResultSet
+    {
+        public IList<ISearchResult> Results { get; } = new List<ISearchResult>();
+    }
 }

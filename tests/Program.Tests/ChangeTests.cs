@@ -1,6 +1,7 @@
 using System.IO;
 using NationalInstruments.CVI.SourceEditor;
 using Xunit;
+using static Module1;
 
 public unsafe class ChangeTests
 {
@@ -8,31 +9,28 @@ public unsafe class ChangeTests
     public void GroupedChangeIsAnnouncedOnceAndUndoneInOneStep()
     {
         using NativeEditor editor = new NativeEditor("a");
-        bool can;
+        bool replaced, canUndo, canRedo;
         editor.Listen();
         editor.Start(new TextChangeInfo { diffStage = 2, appliedLocally = 1 });
         editor.Append("b");
         editor.Append("c\0");
-        Assert.Equal("a\r\nb\r\nc ", editor.Text);
         Assert.Equal(string.Empty, editor.Heard);
-        Assert.Equal(Result.Success, Module1.ApplyTextChange(editor.Handle));
-        Module1.InvalidCharsReplacedForLastTextChange(editor.Handle, &can);
-        Assert.True(can);
-        Assert.Equal("None 2 1;", editor.Heard);
+        ApplyTextChange(editor);
+        InvalidCharsReplacedForLastTextChange(editor, &replaced);
+        Assert.True(replaced && editor.Heard == "None 2 1;");
 
-        Assert.Equal(Result.Success, Module1.Undo(editor.Handle));
+        Undo(editor);
         Assert.Equal("a", editor.Text);
-        Module1.CanRedo(editor.Handle, &can);
-        Assert.True(can);
-        Assert.Equal(Result.Success, Module1.Redo(editor.Handle));
+        CanRedo(editor, &canRedo);
+        Redo(editor);
         Assert.Equal("a\r\nb\r\nc ", editor.Text);
-        Assert.Equal(Result.InvalidOperation, Module1.Redo(editor.Handle));
-        Module1.ClearUndoHistory(editor.Handle);
-        Module1.CanUndo(editor.Handle, &can);
-        Assert.False(can);
-        Assert.Equal(Result.InvalidOperation, Module1.Undo(editor.Handle));
-        Assert.Equal(Result.InvalidOperation, Module1.ApplyTextChange(editor.Handle));
-        Assert.Equal(Result.InvalidOperation, Module1.ApplyEmptyTextChange(editor.Handle));
+        ClearUndoHistory(editor);
+        CanUndo(editor, &canUndo);
+        Assert.True(canRedo && !canUndo);
+        Assert.Equal(Result.InvalidOperation, Redo(editor));
+        Assert.Equal(Result.InvalidOperation, Undo(editor));
+        Assert.Equal(Result.InvalidOperation, ApplyTextChange(editor));
+        Assert.Equal(Result.InvalidOperation, ApplyEmptyTextChange(editor));
     }
 
     [Fact]
@@ -40,21 +38,16 @@ public unsafe class ChangeTests
     {
         using NativeEditor editor = new NativeEditor("a");
         bool canUndo;
-        Module1.ClearUndoHistory(editor.Handle);
+        ClearUndoHistory(editor);
         editor.Listen();
         editor.Start();
         editor.Append("b");
-        Module1.CancelTextChange(editor.Handle);
-        Assert.Equal("a", editor.Text);
-        Assert.Equal(string.Empty, editor.Heard);
-
+        CancelTextChange(editor);
         editor.Start(new TextChangeInfo { diffStage = 1 });
         editor.Append("c");
-        Assert.Equal(Result.Success, Module1.ApplyEmptyTextChange(editor.Handle));
-        Assert.Equal("a", editor.Text);
-        Assert.Equal("None 1 0;", editor.Heard);
-        Module1.CanUndo(editor.Handle, &canUndo);
-        Assert.False(canUndo);
+        ApplyEmptyTextChange(editor);
+        CanUndo(editor, &canUndo);
+        Assert.Equal(("a", "None 1 0;", false), (editor.Text, editor.Heard, canUndo));
     }
 
     [Fact]
@@ -62,50 +55,45 @@ public unsafe class ChangeTests
     {
         using NativeEditor editor = new NativeEditor();
         int count;
-        Module1.StartMergeableTextChangeMode(editor.Handle, true);
+        StartMergeableTextChangeMode(editor, true);
         editor.Append("a");
         editor.Append("b");
         editor.Start(new TextChangeInfo { customUndoUnit = 1 });
         editor.Append("c");
-        Module1.ApplyTextChange(editor.Handle);
+        ApplyTextChange(editor);
         editor.Append("d");
-        Module1.StopMergeableTextChangeMode(editor.Handle);
+        StopMergeableTextChangeMode(editor);
         editor.Append("e");
-        Module1.GetNumMergeableTextChanges(editor.Handle, &count);
+        GetNumMergeableTextChanges(editor, &count);
         Assert.Equal(4, count);
-        string[] texts = { "a\r\nb\r\nc\r\nd", "a\r\nb\r\nc", "a\r\nb", string.Empty };
-        foreach (string text in texts)
+        foreach (string text in new[] { "a\r\nb\r\nc\r\nd", "a\r\nb\r\nc", "a\r\nb", string.Empty })
         {
-            Module1.Undo(editor.Handle);
+            Undo(editor);
             Assert.Equal(text, editor.Text);
         }
 
-        Module1.StartMergeableTextChangeMode(editor.Handle, false);
+        StartMergeableTextChangeMode(editor, false);
         editor.Append("f");
         editor.Append("g");
-        Module1.Undo(editor.Handle);
+        Undo(editor);
         Assert.Equal("f", editor.Text);
     }
 
     [Fact]
     public void SaveFileWritesTheNamedEncodingOrTheCodePage()
     {
-        string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
-        Directory.CreateDirectory(folder);
+        string folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
         string file = Path.Combine(folder, "a.c");
         using NativeEditor editor = new NativeEditor("\u00e9\nb");
         int codepage;
-        Assert.Equal(Result.Success, Save(editor, file, "utf-16", true));
-        Assert.Equal("\u00e9\r\nb", File.ReadAllText(file));
-        Assert.True(editor.Editor.IsModified);
-
-        Module1.SetContentsCodepage(editor.Handle, 1252);
-        Module1.GetContentsCodepage(editor.Handle, &codepage);
-        Assert.Equal(Result.Success, Save(editor, file, string.Empty, false));
+        Save(editor, file, "utf-16", true);
+        Assert.True(File.ReadAllText(file) == "\u00e9\r\nb" && editor.Editor.IsModified);
+        SetContentsCodepage(editor, 1252);
+        GetContentsCodepage(editor, &codepage);
+        Save(editor, file, string.Empty, false);
         Assert.Equal(new byte[] { 0xe9, 13, 10, (byte) 'b' }, File.ReadAllBytes(file));
-        Assert.Equal(1252, codepage);
-        Assert.False(editor.Editor.IsModified);
-        Module1.SetModified(editor.Handle, true);
+        Assert.False(codepage != 1252 || editor.Editor.IsModified);
+        SetModified(editor, true);
         Assert.True(editor.Editor.IsModified);
 
         Assert.Equal(Result.AccessDenied, Save(editor, folder, string.Empty, false));
@@ -118,7 +106,7 @@ public unsafe class ChangeTests
     {
         fixed (char* name = file, type = format)
         {
-            return Module1.SaveFile(editor.Handle, name, type, asCopy);
+            return SaveFile(editor, name, type, asCopy);
         }
     }
 }

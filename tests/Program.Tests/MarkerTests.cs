@@ -2,6 +2,8 @@ using System;
 using System.Linq;
 using NationalInstruments.CVI.SourceEditor;
 using Xunit;
+using static Module1;
+using static NativeEditor;
 
 public unsafe class MarkerTests
 {
@@ -10,28 +12,28 @@ public unsafe class MarkerTests
     {
         using NativeEditor editor = new NativeEditor("0\n1\n2\n3\n4\n5");
         bool has;
-        Module1.ExcludeLines(editor.Handle, 1, 2);
-        Module1.UnExcludeLines(editor.Handle, 2, 1);
-        NativeEditor.Call("old", (p, n) => Module1.AddBreakpoint(editor.Handle, 3, true, false, p));
-        NativeEditor.Call("new", (p, n) => Module1.AddBreakpoint(editor.Handle, 3, false, true, p));
-        NativeEditor.Call("e", (p, n) => Module1.AddErrorIndicator(editor.Handle, 4, 1, p, ErrorIndicatorKind.Warning));
-        Module1.SetBookmark(editor.Handle, 3, true);
-        Module1.SetBookmark(editor.Handle, 5, true);
-        Module1.SetBookmark(editor.Handle, 5, false);
-        NativeEditor.Call("x\ny", (p, n) => Module1.InsertLines(editor.Handle, 0, p, n));
+        ExcludeLines(editor, 1, 2);
+        UnExcludeLines(editor, 2, 1);
+        Call("old", (p, n) => AddBreakpoint(editor, 3, true, false, p));
+        Call("new", (p, n) => AddBreakpoint(editor, 3, false, true, p));
+        Call("e", (p, n) => AddErrorIndicator(editor, 4, 1, p, ErrorIndicatorKind.Warning));
+        SetBookmark(editor, 3, true);
+        SetBookmark(editor, 5, true);
+        SetBookmark(editor, 5, false);
+        Call("x\ny", (p, n) => InsertLines(editor, 0, p, n));
         Assert.Equal(new[] { "Exclusion 3 ", "Breakpoint 5 new", "ErrorIndicator 6 e", "Bookmark 5 " }, editor.Editor.Markers.Select(m => m.Kind + " " + m.Line + " " + m.Text));
-        Module1.DeleteLines(editor.Handle, 5, 1);
-        Module1.IsLineExcluded(editor.Handle, 3, &has);
+        DeleteLines(editor, 5, 1);
+        IsLineExcluded(editor, 3, &has);
         Assert.True(has);
         Assert.Equal(new[] { 3, 5 }, editor.Editor.Markers.Select(m => m.Line));
 
-        Module1.ClearExclusions(editor.Handle);
-        Module1.HasExcludedLines(editor.Handle, &has);
+        ClearExclusions(editor);
+        HasExcludedLines(editor, &has);
         Assert.False(has);
-        Module1.RemoveAllBreakpoints(editor.Handle);
-        Module1.RemoveAllErrorIndicators(editor.Handle);
-        Module1.RemoveAllBookmarks(editor.Handle);
-        Module1.HasBookmark(editor.Handle, 5, &has);
+        RemoveAllBreakpoints(editor);
+        RemoveAllErrorIndicators(editor);
+        RemoveAllBookmarks(editor);
+        HasBookmark(editor, 5, &has);
         Assert.False(has || editor.Editor.Markers.Any());
     }
 
@@ -41,9 +43,9 @@ public unsafe class MarkerTests
         using NativeEditor editor = new NativeEditor("0\n1");
         var margins = new (string Name, Func<Result> Start, Func<Result> End, Action Add)[]
         {
-            ("Breakpoint", () => Module1.StartBreakpointsBatchOperation(editor.Handle), () => Module1.EndBreakpointsBatchOperation(editor.Handle), () => NativeEditor.Call("", (p, n) => Module1.AddBreakpoint(editor.Handle, 1, true, false, p))),
-            ("ErrorIndicator", () => Module1.StartErrorIndicatorBatchOperation(editor.Handle), () => Module1.EndErrorIndicatorBatchOperation(editor.Handle), () => NativeEditor.Call("", (p, n) => Module1.AddErrorIndicator(editor.Handle, 1, 0, p, ErrorIndicatorKind.Error))),
-            ("Bookmark", () => Module1.StartBookmarksBatchOperation(editor.Handle), () => Module1.EndBookmarksBatchOperation(editor.Handle), () => Module1.SetBookmark(editor.Handle, 1, true)),
+            ("Breakpoint", () => StartBreakpointsBatchOperation(editor), () => EndBreakpointsBatchOperation(editor), () => Call("", (p, n) => AddBreakpoint(editor, 1, true, false, p))),
+            ("ErrorIndicator", () => StartErrorIndicatorBatchOperation(editor), () => EndErrorIndicatorBatchOperation(editor), () => Call("", (p, n) => AddErrorIndicator(editor, 1, 0, p, ErrorIndicatorKind.Error))),
+            ("Bookmark", () => StartBookmarksBatchOperation(editor), () => EndBookmarksBatchOperation(editor), () => SetBookmark(editor, 1, true)),
         };
         foreach (var margin in margins)
         {
@@ -64,22 +66,22 @@ public unsafe class MarkerTests
     {
         using NativeEditor editor = new NativeEditor(string.Join("\n", Enumerable.Repeat("i = ii + i;", 50)));
         TextRange range = new TextRange { start = new Position { line = 40 }, end = new Position { line = 40, character = 5 } };
-        Module1.SetCurrentExecutionStatement(editor.Handle, &range, true);
+        SetCurrentExecutionStatement(editor, &range, true);
         Assert.Equal(11, editor.Editor.GetFirstVisiblePositionInView(ViewPlacement.Top).Line);
-        Module1.SetErrorAndWarningHighlight(editor.Handle, &range, true);
-        Module1.ClearCurrentExecutionStatement(editor.Handle);
+        SetErrorAndWarningHighlight(editor, &range, true);
+        ClearCurrentExecutionStatement(editor);
         Assert.True(editor.Editor.ErrorAndWarningHighlight.Value.IsError && editor.Editor.CurrentExecutionStatement == null);
-        Module1.ClearErrorAndWarningHighlight(editor.Handle);
+        ClearErrorAndWarningHighlight(editor);
         Assert.Null(editor.Editor.ErrorAndWarningHighlight);
 
-        NativeEditor.Call("i", (p, n) => Module1.SetWordHighlight(editor.Handle, p));
+        Call("i", (p, n) => SetWordHighlight(editor, p));
         Assert.Equal((100, 9), (editor.Editor.WordHighlights.Count, editor.Editor.WordHighlights[1].StartOffset));
-        NativeEditor.Call("", (p, n) => Module1.SetWordHighlight(editor.Handle, p));
+        Call("", (p, n) => SetWordHighlight(editor, p));
         Assert.Empty(editor.Editor.WordHighlights);
 
         Position* positions = stackalloc Position[] { new Position { line = 1, character = 4 }, new Position { line = 1 }, new Position { line = 3 } };
-        NativeEditor.Call("s", (p, n) => Module1.SetSemanticHighlight(editor.Handle, positions, 3, 2, p));
-        NativeEditor.Call("s", (p, n) => Module1.SetSemanticHighlight(editor.Handle, positions, 1, 2, p));
+        Call("s", (p, n) => SetSemanticHighlight(editor, positions, 3, 2, p));
+        Call("s", (p, n) => SetSemanticHighlight(editor, positions, 1, 2, p));
         Assert.Equal(16, editor.Editor.SemanticHighlights["s"].Single().Value.Single().StartOffset);
     }
 }

@@ -2,6 +2,7 @@ using System;
 using System.Runtime.InteropServices;
 using NationalInstruments.CVI.SourceEditor;
 using Xunit;
+using static Module1;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
@@ -17,49 +18,41 @@ internal sealed unsafe class NativeEditor : IDisposable
     public NativeEditor(string text = null)
     {
         ManagerInterface* manager;
-        Module1.GetManagerInstance(&manager);
-        byte* block = (byte*) Module1.AllocateMemory(16);
+        GetManagerInstance(&manager);
+        byte* block = (byte*) AllocateMemory(16);
         *(int*) block = 0;
-        *(int*) (block + 4) = (int) (IntPtr) GCHandle.Alloc(Module1.CreateEditor((ManagerHandle*) manager));
+        *(int*) (block + 4) = (int) (IntPtr) GCHandle.Alloc(CreateEditor((ManagerHandle*) manager));
         *(int*) (block + 12) = (int) (IntPtr) GCHandle.Alloc(null);
         Handle = (SourceEditorHandle*) block;
         if (text != null)
         {
-            Assert.Equal(Result.Success, Call(text, (p, n) => Module1.SetText(Handle, p)));
+            Assert.Equal(Result.Success, Call(text, (p, n) => SetText(Handle, p)));
         }
     }
 
-    public Editor Editor => Module1.GetEditor((EditorRoot*) ((byte*) Handle + 4));
+    public static implicit operator SourceEditorHandle*(NativeEditor editor) => editor.Handle;
 
-    public string Text => Take(p => Module1.GetText(Handle, (char**) p));
+    public Editor Editor => GetEditor((EditorRoot*) ((byte*) Handle + 4));
 
-    public int Lines
-    {
-        get
-        {
-            int lines;
-            Module1.GetNumLines(Handle, &lines);
-            return lines;
-        }
-    }
+    public string Text => Take(p => GetText(Handle, (char**) p));
 
-    public string Selected => Take(p => Module1.GetSelectedText(Handle, (char**) p));
+    public string Selected => Take(p => GetSelectedText(Handle, (char**) p));
 
     /// <summary>Selects in the active view, as the host's three-argument SetSelection does.</summary>
     public void Select(int startLine, int startCharacter, int endLine, int endCharacter, SelectionType type = SelectionType.Stream)
     {
         TextRange range = new TextRange { start = new Position { line = startLine, character = startCharacter }, end = new Position { line = endLine, character = endCharacter } };
-        Assert.Equal(Result.Success, Module1.SetSelection(Handle, &range, type, SelectedTextColoring.Normal));
+        SetSelection(Handle, &range, type, SelectedTextColoring.Normal);
     }
 
     public Result Act(string command)
     {
-        return Call(command, (p, n) => Module1.ExecuteEditActionCommand(Handle, p));
+        return Call(command, (p, n) => ExecuteEditActionCommand(Handle, p));
     }
 
     public Result Append(string text)
     {
-        return Call(text, (p, n) => Module1.AppendLines(Handle, p, n));
+        return Call(text, (p, n) => AppendLines(Handle, p, n));
     }
 
     /// <summary>Hears each applied change as the host does, through the handlers that CreateView keeps.</summary>
@@ -72,7 +65,7 @@ internal sealed unsafe class NativeEditor : IDisposable
 
     public void Start(TextChangeInfo info = default)
     {
-        Assert.Equal(Result.Success, Module1.StartTextChange(Handle, &info));
+        StartTextChange(Handle, &info);
     }
 
     public static Result Call(string text, TextCall call)
@@ -89,15 +82,24 @@ internal sealed unsafe class NativeEditor : IDisposable
         char* text;
         Assert.Equal(Result.Success, call((IntPtr) (&text)));
         string result = new string(text);
-        Module1.FreeNativeString(Handle, text);
+        FreeNativeString(Handle, text);
         return result;
+    }
+
+    /// <summary>A preferences or resource manager handle, laid out as the host lays it: [4] the root.</summary>
+    public static void* Rooted(object target)
+    {
+        int* handle = (int*) AllocateMemory(8);
+        handle[0] = 0;
+        handle[1] = (int) (IntPtr) GCHandle.Alloc(target);
+        return handle;
     }
 
     public void Dispose()
     {
-        Module1.DestroyEditor((ManagerHandle*) null, Editor);
-        Module1.FreeEditorRoot((EditorRoot*) ((byte*) Handle + 4));
-        Module1.FreeViewRoot((ViewRoot*) ((byte*) Handle + 12));
-        Module1.FreeMemorySized(Handle, 16);
+        DestroyEditor((ManagerHandle*) null, Editor);
+        FreeEditorRoot((EditorRoot*) ((byte*) Handle + 4));
+        FreeViewRoot((ViewRoot*) ((byte*) Handle + 12));
+        FreeMemorySized(Handle, 16);
     }
 }

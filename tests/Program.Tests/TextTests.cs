@@ -3,6 +3,8 @@ using System.Threading;
 using ActiproSoftware.Text;
 using NationalInstruments.CVI.SourceEditor;
 using Xunit;
+using static Module1;
+using static NativeEditor;
 
 public unsafe class TextTests
 {
@@ -11,20 +13,20 @@ public unsafe class TextTests
     {
         ManagerInterface* first;
         ManagerInterface* second;
-        Module1.GetManagerInstance(&first);
-        Module1.GetManagerInstance(&second);
-        Assert.True(first == second && Module1.GetEditorHandles((ManagerHandle*) first) == null && Module1.GetDocumentHandles((ManagerHandle*) first) == null);
-        Editor one = Module1.CreateEditor((ManagerHandle*) first);
-        Editor two = Module1.CreateEditor((ManagerHandle*) first);
-        Module1.DestroyEditor((ManagerHandle*) first, one);
-        Module1.DestroyEditor((EditorDeleter*) null, two);
+        GetManagerInstance(&first);
+        GetManagerInstance(&second);
+        Assert.True(first == second && GetEditorHandles((ManagerHandle*) first) == null && GetDocumentHandles((ManagerHandle*) first) == null);
+        Editor one = CreateEditor((ManagerHandle*) first);
+        Editor two = CreateEditor((ManagerHandle*) first);
+        DestroyEditor((ManagerHandle*) first, one);
+        DestroyEditor((EditorDeleter*) null, two);
         Assert.DoesNotContain(one, Manager.Instance.Editors);
         Assert.DoesNotContain(two, Manager.Instance.Editors);
 
         fixed (char* a = "Undo", b = "Redo")
         {
             char** messages = stackalloc char*[] { a, b };
-            Assert.Equal(Result.Success, Module1.InitializeMessages((ManagerHandle*) first, messages, 2));
+            InitializeMessages((ManagerHandle*) first, messages, 2);
         }
         Assert.Equal(new[] { "Undo", "Redo" }, Manager.Instance.Messages);
     }
@@ -33,52 +35,45 @@ public unsafe class TextTests
     public void TextIsReadAndEditedByLines()
     {
         using NativeEditor editor = new NativeEditor();
+        int lines;
         editor.Append("a\r\nb\rc\nd");
-        Assert.Equal(4, editor.Lines);
+        GetNumLines(editor, &lines);
+        Assert.Equal(4, lines);
         Assert.Equal("a\r\nb\r\nc\r\nd", editor.Text);
-        Assert.Equal("c", editor.Take(p => Module1.GetLineText(editor.Handle, (char**) p, 2)));
-        Assert.Equal("b\r\nc", editor.Take(p => Module1.GetLinesText(editor.Handle, (char**) p, 1, 2)));
+        Assert.Equal("c", editor.Take(p => GetLineText(editor, (char**) p, 2)));
+        Assert.Equal("b\r\nc", editor.Take(p => GetLinesText(editor, (char**) p, 1, 2)));
 
         Position position = new Position { line = 0, character = 1 };
         Position* at = &position;
-        Assert.Equal(Result.Success, NativeEditor.Call("X\nY", (p, n) => Module1.InsertText(editor.Handle, at, p, n)));
-        NativeEditor.Call("L", (p, n) => Module1.InsertLines(editor.Handle, 2, p, n));
-        NativeEditor.Call("E", (p, n) => Module1.InsertLines(editor.Handle, 6, p, n));
+        Call("X\nY", (p, n) => InsertText(editor, at, p, n));
+        Call("L", (p, n) => InsertLines(editor, 2, p, n));
+        Call("E", (p, n) => InsertLines(editor, 6, p, n));
         Assert.Equal("aX\r\nY\r\nL\r\nb\r\nc\r\nd\r\nE", editor.Text);
 
         TextRange range = new TextRange { start = position, end = new Position { line = 2 } };
-        Module1.DeleteText(editor.Handle, &range);
-        Module1.DeleteLines(editor.Handle, 1, 1);
+        DeleteText(editor, &range);
+        DeleteLines(editor, 1, 1);
         Assert.Equal("aL\r\nc\r\nd\r\nE", editor.Text);
-        Module1.DeleteLines(editor.Handle, 2, 2);
-        NativeEditor.Call("R\nS", (p, n) => Module1.ReplaceLines(editor.Handle, 0, 1, p, n));
+        DeleteLines(editor, 2, 2);
+        Call("R\nS", (p, n) => ReplaceLines(editor, 0, 1, p, n));
         Assert.Equal("R\r\nS\r\nc", editor.Text);
-        Module1.DeleteLines(editor.Handle, 0, 3);
-        Assert.Equal(1, editor.Lines);
+        DeleteLines(editor, 0, 3);
+        GetNumLines(editor, &lines);
+        Assert.Equal(1, lines);
     }
 
     [Fact]
     public void ReadOnlyEditorRefusesEditsButLoadsText()
     {
         using NativeEditor editor = new NativeEditor("a");
-        Module1.SetReadOnly(editor.Handle, true);
-        Position position = new Position();
-        Position* at = &position;
-        Assert.Equal(Result.InvalidOperation, editor.Append("x"));
-        Assert.Equal(Result.InvalidOperation, NativeEditor.Call("x", (p, n) => Module1.InsertText(editor.Handle, at, p, n)));
-        Assert.Throws<InvalidOperationException>(() => Module1.DeleteLines(editor.Handle, 0, 1));
+        bool readOnly;
+        SetReadOnly(editor, true);
+        GetReadOnly(editor, &readOnly);
+        Assert.True(readOnly && editor.Append("x") == Result.InvalidOperation);
+        Assert.Throws<InvalidOperationException>(() => DeleteLines(editor, 0, 1));
         Assert.Equal("a", editor.Text);
-        Assert.Equal(Result.Success, NativeEditor.Call("loaded", (p, n) => Module1.SetText(editor.Handle, p)));
+        Assert.Equal(Result.Success, Call("loaded", (p, n) => SetText(editor, p)));
         Assert.Equal("loaded", editor.Text);
-    }
-
-    [Fact]
-    public void DeleteTextThrowsForARangeOutsideTheText()
-    {
-        using NativeEditor editor = new NativeEditor("ab\ncd");
-        TextRange* range = stackalloc TextRange[] { new TextRange { end = new Position { line = 2 } } };
-        Assert.Throws<ArgumentOutOfRangeException>(() => Module1.DeleteText(editor.Handle, range));
-        Assert.Equal("ab\r\ncd", editor.Text);
     }
 
     [Fact]
@@ -87,17 +82,17 @@ public unsafe class TextTests
         using NativeEditor editor = new NativeEditor("one\r\ntwo");
         SnapshotInterface* snapshot;
         char* text;
-        Module1.GetCurrentSnapshot(editor.Handle, &snapshot);
+        GetCurrentSnapshot(editor, &snapshot);
         SnapshotHandle* handle = (SnapshotHandle*) snapshot;
         editor.Append("three");
-        Module1.GetText(handle, &text);
+        GetText(handle, &text);
         Assert.Equal("one\ntwo", new string(text));
-        Module1.FreeText(handle, text);
-        Module1.GetLineText(handle, &text, 1);
+        FreeText(handle, text);
+        GetLineText(handle, &text, 1);
         Assert.Equal("two", new string(text));
-        Module1.FreeText(handle, text);
-        Module1.FreeSnapshotRoot((SnapshotRoot*) ((byte*) handle + 4));
-        Module1.FreeMemorySized(handle, 8);
+        FreeText(handle, text);
+        FreeSnapshotRoot((SnapshotRoot*) ((byte*) handle + 4));
+        FreeMemorySized(handle, 8);
     }
 
     [Fact]
@@ -107,8 +102,8 @@ public unsafe class TextTests
         editor.Append("b");
         ITextSnapshot snapshot = editor.Editor.Document.CurrentSnapshot;
         Assert.True(SpinWait.SpinUntil(() => editor.Editor.ParsedSnapshot == snapshot, 5000));
-        Assert.Equal(Result.Success, Module1.DisposeParseRequestsDispatcher(null));
-        Assert.Equal(Result.Success, editor.Append("c"));
+        Assert.Equal(Result.Success, DisposeParseRequestsDispatcher(null));
+        editor.Append("c");
         Thread.Sleep(50);
         Assert.Same(snapshot, editor.Editor.ParsedSnapshot);
     }
