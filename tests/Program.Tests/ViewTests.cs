@@ -58,6 +58,8 @@ public unsafe class ViewTests
         GetZoomLevel(editor, &value);
         Assert.Equal(0.25, value);
         SetZoomLevel(editor, 1);
+        SetVisibility(editor, false);
+        Assert.False(editor.Editor.Views[1].IsVisible);
 
         SetActiveView(editor, ViewPlacement.Bottom);
         ScrollVerticallyByMouseWheelUnits(editor, -10);
