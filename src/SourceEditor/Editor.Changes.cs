@@ -120,6 +120,19 @@ namespace NationalInstruments.CVI.SourceEditor
             }
         }
 
+        /// <summary>The edits that action makes, as one change of that type; within an open change, part of it.</summary>
+        private void Change(ITextChangeType type, Action edits)
+        {
+            if (openChange != null)
+            {
+                edits();
+                return;
+            }
+            openChange = new TextChange { Type = type };
+            edits();
+            ApplyTextChange();
+        }
+
         private TextChange TakeOpenChange()
         {
             TextChange change = openChange ?? throw new InvalidOperationException("No text change is open.");

@@ -29,8 +29,6 @@ namespace NationalInstruments.CVI.SourceEditor
         /// <summary>When set, changing the active view closes the prototype session.</summary>
         internal bool PrototypeCloseOnLostFocus { get; set; }
 
-        private TextPosition CaretPosition => Snapshot.OffsetToPosition(ActiveView.Caret);
-
         /// <summary>Opens the completion session at the caret, listing the code snippets' names.</summary>
         internal void InsertCodeSnippet()
         {

@@ -46,6 +46,8 @@ namespace NationalInstruments.CVI.SourceEditor
             ("auto break case char const continue default do double else enum extern float for goto if inline int long register restrict "
             + "return short signed sizeof static struct switch typedef union unsigned void volatile while _Bool _Complex").Split(' '));
 
+        private static readonly TokenId[] TokenIds = (TokenId[]) Enum.GetValues(typeof(TokenId));
+
         private volatile bool cLanguage;
         private volatile TokenCache tokenCache;
         private int readerOffset;
@@ -182,7 +184,7 @@ namespace NationalInstruments.CVI.SourceEditor
             {
                 foreach (Match match in CTokens.Matches(snapshot.GetText(LineTerminator.Newline)))
                 {
-                    TokenId id = Enum.GetValues(typeof(TokenId)).Cast<TokenId>().First(candidate => match.Groups[candidate.ToString()].Success);
+                    TokenId id = TokenIds.First(candidate => match.Groups[candidate.ToString()].Success);
                     if (id == TokenId.Identifier && CKeywords.Contains(match.Value))
                     {
                         id = TokenId.Keyword;

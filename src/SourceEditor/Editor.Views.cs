@@ -30,6 +30,8 @@ namespace NationalInstruments.CVI.SourceEditor
 
         private EditorView ActiveView => Views[(int) activeView];
 
+        private TextPosition CaretPosition => Snapshot.OffsetToPosition(ActiveView.Caret);
+
         internal void SetSelection(TextPositionRange range, SelectionType selectionType, SelectedTextColoring coloring, ViewPlacement placement)
         {
             SetSelection(range, selectionType, coloring, Views[(int) placement]);
@@ -148,7 +150,7 @@ namespace NationalInstruments.CVI.SourceEditor
         /// <summary>The least scroll of the active view that shows the caret's line.</summary>
         internal void ScrollToCaret()
         {
-            ScrollToLine(Snapshot.OffsetToPosition(ActiveView.Caret).Line);
+            ScrollToLine(CaretPosition.Line);
         }
 
         /// <summary>Three lines a unit, positive up, kept within the document.</summary>
@@ -160,7 +162,7 @@ namespace NationalInstruments.CVI.SourceEditor
         /// <summary>The caret in the active view, in pixels.</summary>
         internal System.Windows.Rect GetCaretRect()
         {
-            TextPosition caret = Snapshot.OffsetToPosition(ActiveView.Caret);
+            TextPosition caret = CaretPosition;
             double lineHeight = EditorView.LineHeight * ZoomLevel;
             return new System.Windows.Rect(EditorView.GlyphMarginWidth + caret.Character * EditorView.CharacterWidth * ZoomLevel, (caret.Line - ActiveView.FirstVisibleLine) * lineHeight, 1, lineHeight);
         }
@@ -306,11 +308,8 @@ namespace NationalInstruments.CVI.SourceEditor
         /// </summary>
         private void ReplaceSelection(EditorView view, string text, ITextChangeType type, int extend = 0)
         {
-            List<TextRange> ranges = SelectedRanges(view);
-            if (extend != 0)
-            {
-                ranges = new List<TextRange> { new TextRange(Math.Min(view.Caret, view.Caret + extend), Math.Max(view.Caret, view.Caret + extend)) };
-            }
+            List<TextRange> ranges = extend == 0 ? SelectedRanges(view)
+                : new List<TextRange> { new TextRange(Math.Min(view.Caret, view.Caret + extend), Math.Max(view.Caret, view.Caret + extend)) };
             Change(type, () =>
             {
                 for (int i = ranges.Count - 1; i >= 0; i--)
@@ -320,19 +319,6 @@ namespace NationalInstruments.CVI.SourceEditor
             });
             view.SelectionAnchor = view.Caret = Math.Max(view.SelectionAnchor, view.Caret);
             view.BlockSelection = false;
-        }
-
-        /// <summary>The edits that action makes, as one change of that type; within an open change, part of it.</summary>
-        private void Change(ITextChangeType type, Action edits)
-        {
-            if (openChange != null)
-            {
-                edits();
-                return;
-            }
-            openChange = new TextChange { Type = type };
-            edits();
-            ApplyTextChange();
         }
 
         private void ScrollToLine(int line)
