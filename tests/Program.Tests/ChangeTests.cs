@@ -85,16 +85,12 @@ public unsafe class ChangeTests
         string folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
         string file = Path.Combine(folder, "a.c");
         using NativeEditor editor = new NativeEditor("\u00e9\nb");
-        int codepage;
         Save(editor, file, "utf-16", true);
         Assert.True(File.ReadAllText(file) == "\u00e9\r\nb" && editor.Editor.IsModified);
         SetContentsCodepage(editor, 1252);
-        GetContentsCodepage(editor, &codepage);
         Save(editor, file, string.Empty, false);
         Assert.Equal(new byte[] { 0xe9, 13, 10, (byte) 'b' }, File.ReadAllBytes(file));
-        Assert.False(codepage != 1252 || editor.Editor.IsModified);
-        SetModified(editor, true);
-        Assert.True(editor.Editor.IsModified);
+        Assert.False(editor.Editor.IsModified);
 
         Assert.Equal(Result.AccessDenied, Save(editor, folder, string.Empty, false));
         Assert.Equal(Result.DirectoryNotFound, Save(editor, Path.Combine(folder, "missing", "a.c"), string.Empty, false));

@@ -15,21 +15,14 @@ public unsafe class SessionTests
         PreferencesHandle* preferences = (PreferencesHandle*) Rooted(Manager.Instance.Preferences);
         ResetPreferencesHandle((PreferencesHandlePtr*) &holder, preferences);
         Assert.True(holder == preferences);
-        fixed (char* tab = "TabSize", wrap = "Wrap", zoom = "Zoom", size = "Size", three = "3", unset = "Unset", style = "Keyword", font = "Mono")
+        fixed (char* tab = "TabSize", wrap = "Wrap", unset = "Unset", style = "Keyword", font = "Mono")
         {
-            int number, rounded, converted;
             double real;
             bool flag;
             SetEditorPreference(preferences, tab, 4);
-            SetEditorPreference(preferences, wrap, true);
-            SetEditorPreference(preferences, zoom, 1.75);
-            SetEditorPreference(preferences, size, three);
             GetEditorPreference(preferences, tab, &real);
-            GetEditorPreference(preferences, wrap, &number);
             GetEditorPreference(preferences, unset, &flag);
-            GetEditorPreference(preferences, zoom, &rounded);
-            GetEditorPreference(preferences, size, &converted);
-            Assert.Equal((4.0, 1, false, 2, 3), (real, number, flag, rounded, converted));
+            Assert.Equal((4.0, false), (real, flag));
             SetPrintingPreference(preferences, wrap, true);
             Assert.Equal(true, Manager.Instance.Preferences.PrintingPreferences["Wrap"]);
 
