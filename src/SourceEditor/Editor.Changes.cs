@@ -3,6 +3,7 @@ namespace NationalInstruments.CVI.SourceEditor
     using System;
     using System.Collections.Generic;
     using System.IO;
+    using System.Linq;
     using System.Text;
     using ActiproSoftware.Text;
 
@@ -38,15 +39,16 @@ namespace NationalInstruments.CVI.SourceEditor
                 DiffStage = diffStage,
                 AppliedLocally = appliedLocally,
                 OffsetDelta = forceOffsetDelta ? offsetDelta : (TextChangeOffsetDelta?) null,
+                Markers = Markers.Select(marker => (marker, marker.Line)).ToArray(),
             };
         }
 
-        /// <summary>Reverts the open change's edits and closes it unannounced.</summary>
+        /// <summary>Reverts the open change's edits and markers and closes it unannounced.</summary>
         internal void CancelTextChange()
         {
             if (openChange != null)
             {
-                Revert(openChange.Edits);
+                Revert(openChange);
                 openChange = null;
             }
         }
@@ -56,11 +58,11 @@ namespace NationalInstruments.CVI.SourceEditor
             Apply(TakeOpenChange());
         }
 
-        /// <summary>Reverts the open change's edits and applies it empty: announced, with nothing to undo.</summary>
+        /// <summary>Reverts the open change's edits and markers and applies it empty: announced, with nothing to undo.</summary>
         internal void ApplyEmptyTextChange()
         {
             TextChange change = TakeOpenChange();
-            Revert(change.Edits);
+            Revert(change);
             change.Edits.Clear();
             change.InvalidCharsReplaced = false;
             Apply(change);
@@ -165,9 +167,10 @@ namespace NationalInstruments.CVI.SourceEditor
             Announce(change.Type, change.DiffStage, change.AppliedLocally, !change.DisableRealTimeChecking);
         }
 
+        /// <summary>Refused, as every edit is, on a read-only editor.</summary>
         private bool Move(Stack<List<TextEdit>> from, Stack<List<TextEdit>> to, bool undo)
         {
-            if (from.Count == 0)
+            if (from.Count == 0 || ReadOnly)
             {
                 return false;
             }
@@ -187,6 +190,18 @@ namespace NationalInstruments.CVI.SourceEditor
             mergeUnit = null;
             Announce(null, 0, 0, true);
             return true;
+        }
+
+        /// <summary>Reverts an open change's edits and puts the markers back as they were when it started.</summary>
+        private void Revert(TextChange change)
+        {
+            Revert(change.Edits);
+            Markers.Clear();
+            foreach ((LineMarker marker, int line) in change.Markers)
+            {
+                marker.Line = line;
+                Markers.Add(marker);
+            }
         }
 
         private void Revert(List<TextEdit> edits)
@@ -211,7 +226,10 @@ namespace NationalInstruments.CVI.SourceEditor
             }
             if (realTimeChecking)
             {
-                tokenCache = null;
+                lock (tokenLock)
+                {
+                    tokenCache = null;
+                }
                 ITextSnapshot snapshot = Snapshot;
                 Manager.Instance.RequestParse(() => Parse(snapshot));
             }
@@ -235,6 +253,7 @@ namespace NationalInstruments.CVI.SourceEditor
             internal int AppliedLocally;
             internal TextChangeOffsetDelta? OffsetDelta;
             internal bool InvalidCharsReplaced;
+            internal (LineMarker Marker, int Line)[] Markers;
         }
     }
 }

@@ -33,20 +33,23 @@ namespace NationalInstruments.CVI.SourceEditor
             return results;
         }
 
-        /// <summary>Replaces every match as one change; a result per replacement, in the snapshots before and after.</summary>
+        /// <summary>Replaces every match as one change, and changes nothing when none; a result per replacement, in the snapshots before and after.</summary>
         internal ISearchResultSet ReplaceAll(string findText, string replaceText, bool matchCase, bool matchWholeWord, bool regularExpression, bool wildcards, bool inSelection)
         {
             CheckWritable();
             List<Match> matches = Matches(SearchPattern(findText, matchCase, matchWholeWord, regularExpression, wildcards), inSelection);
             string[] replacements = matches.Select(match => regularExpression ? match.Result(replaceText) : replaceText).ToArray();
             ITextSnapshot before = Snapshot;
-            Change(null, () =>
+            if (matches.Count > 0)
             {
-                for (int i = matches.Count - 1; i >= 0; i--)
+                Change(null, () =>
                 {
-                    Replace(matches[i].Index, matches[i].Length, replacements[i]);
-                }
-            });
+                    for (int i = matches.Count - 1; i >= 0; i--)
+                    {
+                        Replace(matches[i].Index, matches[i].Length, replacements[i]);
+                    }
+                });
+            }
             SearchResultSet results = new SearchResultSet();
             int delta = 0;
             for (int i = 0; i < matches.Count; i++)

@@ -48,6 +48,12 @@ namespace NationalInstruments.CVI.SourceEditor
 
         private static readonly TokenId[] TokenIds = (TokenId[]) Enum.GetValues(typeof(TokenId));
 
+        /// <summary>The group number of each token id, found once.</summary>
+        private static readonly int[] TokenGroups = TokenIds.Select(id => CTokens.GroupNumberFromName(id.ToString())).ToArray();
+
+        /// <summary>Guards the check that a parsed snapshot is current, the store of its tokens and the clearing of the cache.</summary>
+        private readonly object tokenLock = new object();
+
         private volatile bool cLanguage;
         private volatile TokenCache tokenCache;
         private int readerOffset;
@@ -150,6 +156,14 @@ namespace NationalInstruments.CVI.SourceEditor
             }
         }
 
+        /// <summary>Moves the collapsed nodes' offsets through an edit; a node whose '{' was removed goes.</summary>
+        private void MoveCollapsedNodes(int offset, int removed, int inserted)
+        {
+            List<int> kept = CollapsedNodes.Where(node => node < offset || node >= offset + removed).ToList();
+            CollapsedNodes.Clear();
+            CollapsedNodes.UnionWith(kept.Select(node => node < offset ? node : node + inserted - removed));
+        }
+
         /// <summary>The matched bracket pairs of the tokens, opening and closing token.</summary>
         private static IEnumerable<Token[]> Pairs(List<Token> tokens)
         {
@@ -167,13 +181,20 @@ namespace NationalInstruments.CVI.SourceEditor
             }
         }
 
-        /// <summary>What the parse-request dispatcher runs: it fills the cache while the snapshot is still current.</summary>
+        /// <summary>What the parse-request dispatcher runs: it fills the cache if the snapshot is still current.</summary>
         private void Parse(ITextSnapshot snapshot)
         {
             ParsedSnapshot = snapshot;
             if (snapshot == Snapshot)
             {
-                tokenCache = Tokenize(snapshot);
+                TokenCache tokens = Tokenize(snapshot);
+                lock (tokenLock)
+                {
+                    if (snapshot == Snapshot)
+                    {
+                        tokenCache = tokens;
+                    }
+                }
             }
         }
 
@@ -184,7 +205,7 @@ namespace NationalInstruments.CVI.SourceEditor
             {
                 foreach (Match match in CTokens.Matches(snapshot.GetText(LineTerminator.Newline)))
                 {
-                    TokenId id = TokenIds.First(candidate => match.Groups[candidate.ToString()].Success);
+                    TokenId id = TokenIds[Array.FindIndex(TokenGroups, group => match.Groups[group].Success)];
                     if (id == TokenId.Identifier && CKeywords.Contains(match.Value))
                     {
                         id = TokenId.Keyword;

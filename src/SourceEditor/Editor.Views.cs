@@ -169,12 +169,15 @@ namespace NationalInstruments.CVI.SourceEditor
 
         /// <summary>
         /// Margin left of the text, Text, or None below the last line, with the nearest position;
-        /// exact when on a character. The point is relative to the active view, or to the editor area.
+        /// exact when on a character. The point is relative to the active view, or to the editor area,
+        /// where it hits the view under it.
         /// </summary>
         internal SourceLocationType GetHitTestResult(bool relativeToView, int x, int y, out TextPosition position, out bool exact)
         {
-            double top = relativeToView || activeView == ViewPlacement.Top ? 0 : ViewHeight(ViewPlacement.Top);
-            int line = ActiveView.FirstVisibleLine + (int) Math.Floor((y - top) / (EditorView.LineHeight * ZoomLevel));
+            ViewPlacement placement = relativeToView ? activeView
+                : IsViewPlacementExistent(ViewPlacement.Bottom) && y >= ViewHeight(ViewPlacement.Top) ? ViewPlacement.Bottom : ViewPlacement.Top;
+            double top = relativeToView || placement == ViewPlacement.Top ? 0 : ViewHeight(ViewPlacement.Top);
+            int line = Views[(int) placement].FirstVisibleLine + (int) Math.Floor((y - top) / (EditorView.LineHeight * ZoomLevel));
             double column = (x - EditorView.GlyphMarginWidth) / (EditorView.CharacterWidth * ZoomLevel);
             exact = false;
             if (line >= Lines.Count)
@@ -204,8 +207,11 @@ namespace NationalInstruments.CVI.SourceEditor
             switch (command)
             {
                 case "Cut":
-                    Clipboard.Text = GetSelectedText();
-                    ReplaceSelection(view, string.Empty, TextChangeTypes.Cut);
+                    if (selected)
+                    {
+                        Clipboard.Text = GetSelectedText();
+                        ReplaceSelection(view, string.Empty, TextChangeTypes.Cut);
+                    }
                     break;
                 case "Paste":
                     ReplaceSelection(view, Clipboard.Text, TextChangeTypes.Paste);
@@ -321,10 +327,11 @@ namespace NationalInstruments.CVI.SourceEditor
             view.BlockSelection = false;
         }
 
+        /// <summary>The least scroll of the active view that shows the line whole.</summary>
         private void ScrollToLine(int line)
         {
             EditorView view = ActiveView;
-            int count = VisibleLineCount(activeView);
+            int count = Math.Max(1, (int) (ViewHeight(activeView) / (EditorView.LineHeight * ZoomLevel)));
             if (line < view.FirstVisibleLine)
             {
                 view.FirstVisibleLine = line;

@@ -162,7 +162,8 @@ namespace NationalInstruments.CVI.SourceEditor
             int inserted = Snapshot.Length - old.Length + length;
             TextEdit edit = new TextEdit { Offset = offset, Removed = old.Substring(offset, length), Inserted = Snapshot.GetText(LineTerminator.Newline).Substring(offset, inserted) };
             MoveWithText(offset, length, inserted);
-            MoveMarkers(at, edit.Removed.Count(c => c == '\n'), edit.Inserted.Count(c => c == '\n'));
+            MoveCollapsedNodes(offset, length, inserted);
+            MoveMarkers(at, edit.Removed, edit.Inserted.Count(c => c == '\n'), offset + length == old.Length);
             return edit;
         }
     }

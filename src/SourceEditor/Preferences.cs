@@ -65,7 +65,7 @@ namespace NationalInstruments.CVI.SourceEditor
             return style;
         }
 
-        /// <summary>A style's colours as the host gives them (ARGB ints, which Module1.ToColor turns into WPF colours); null is the default.</summary>
+        /// <summary>A style's colours as the host gives them, ARGB ints kept as they are (nothing turns them into WPF colours here); null is the default.</summary>
         internal sealed class HighlightingStyle
         {
             internal int? Foreground;

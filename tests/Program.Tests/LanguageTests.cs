@@ -54,6 +54,8 @@ public unsafe class LanguageTests
         Assert.Equal(2, editor.Editor.CollapsedNodes.Count);
         SetOutliningNodeStateForLine(editor, 1, true, false);
         Assert.Equal(27, editor.Editor.CollapsedNodes.Single());
+        Call("x", (p, n) => InsertLines(editor, 0, p, n));
+        Assert.Equal(29, editor.Editor.CollapsedNodes.Single());
     }
 
     [Theory]
@@ -81,11 +83,13 @@ public unsafe class LanguageTests
     {
         using NativeEditor editor = new NativeEditor("a.b ab a.c");
         int count;
+        editor.Listen();
+        editor.Editor.ReplaceAll("q", "", false, false, false, false, false);
         fixed (char* find = "a.", replace = "xy")
         {
             ReplaceAll(editor, find, replace, false, false, false, false, false, &count);
         }
-        Assert.Equal((2, "xyb ab xyc"), (count, editor.Text));
+        Assert.Equal((2, "xyb ab xyc", "None 0 0;"), (count, editor.Text, editor.Heard));
         Undo(editor);
         ISearchResultSet results = editor.Editor.ReplaceAll(@"a(\.)(\w)", "$2$1", false, false, true, false, false);
         Assert.Equal("b. ab c.", editor.Text);

@@ -35,6 +35,17 @@ public unsafe class MarkerTests
         RemoveAllBookmarks(editor);
         HasBookmark(editor, 5, &has);
         Assert.False(has || editor.Editor.Markers.Any());
+
+        Call("a\n\nc\nd", (p, n) => SetText(editor, p));
+        SetBookmark(editor, 1, true);
+        SetBookmark(editor, 2, true);
+        editor.Start();
+        DeleteLines(editor, 1, 1);
+        CancelTextChange(editor);
+        DeleteLines(editor, 2, 2);
+        Assert.Equal(1, editor.Editor.Markers.Single().Line);
+        DeleteLines(editor, 0, 2);
+        Assert.Empty(editor.Editor.Markers);
     }
 
     [Fact]

@@ -66,10 +66,8 @@ public unsafe class TextTests
     public void ReadOnlyEditorRefusesEditsButLoadsText()
     {
         using NativeEditor editor = new NativeEditor("a");
-        bool readOnly;
         SetReadOnly(editor, true);
-        GetReadOnly(editor, &readOnly);
-        Assert.True(readOnly && editor.Append("x") == Result.InvalidOperation);
+        Assert.True(editor.Append("x") == Result.InvalidOperation && Undo(editor) == Result.InvalidOperation);
         Assert.Throws<InvalidOperationException>(() => DeleteLines(editor, 0, 1));
         Assert.Equal("a", editor.Text);
         Assert.Equal(Result.Success, Call("loaded", (p, n) => SetText(editor, p)));

@@ -68,14 +68,15 @@ public unsafe class ViewTests
         Assert.Equal(0, VisibleLine(editor, ViewPlacement.Bottom));
         editor.Select(50, 2, 50, 2);
         ScrollToCaret(editor);
-        Assert.Equal(28, VisibleLine(editor, ViewPlacement.Bottom));
+        Assert.Equal(29, VisibleLine(editor, ViewPlacement.Bottom));
         NativeRect caret;
         GetCaretRect(editor, &caret);
-        Assert.Equal(new NativeRect { left = 56, top = 352, right = 57, bottom = 368 }, caret);
+        Assert.Equal(new NativeRect { left = 56, top = 336, right = 57, bottom = 352 }, caret);
 
-        Assert.Equal("Margin 28:0 False", Hit(editor, true, 10, 0));
-        Assert.Equal("Text 29:1 True", Hit(editor, false, 51, 136));
-        Assert.Equal("Text 29:2 False", Hit(editor, true, 70, 16));
+        Assert.Equal("Margin 29:0 False", Hit(editor, true, 10, 0));
+        Assert.Equal("Text 30:1 True", Hit(editor, false, 51, 136));
+        Assert.Equal("Text 6:1 False", Hit(editor, false, 51, 100));
+        Assert.Equal("Text 30:2 False", Hit(editor, true, 70, 16));
         ScrollVerticallyByMouseWheelUnits(editor, -100);
         Assert.Equal("None 99:2 False", Hit(editor, true, 51, 32));
     }
@@ -97,6 +98,7 @@ public unsafe class ViewTests
         }
 
         editor.Heard = string.Empty;
+        editor.Act("Cut");
         editor.Act("Frobnicate");
         SetReadOnly(editor, true);
         editor.Select(0, 0, 2, 2);
