@@ -209,16 +209,16 @@ namespace NationalInstruments.CVI.SourceEditor
 
         /// <summary>
         /// An edit at a line's start takes whole lines from there, and the last line too when it
-        /// removes text up to the end; one inside a line, or one to the end that starts with a line's
-        /// terminator (as DeleteLines of the last lines makes), the lines after it. Those lines'
-        /// markers go, and the markers below move by the change in line count.
+        /// removes more than one line up to the end; one inside a line, or one to the end that starts
+        /// with a line's terminator (as DeleteLines of the last lines makes), the lines after it. Those
+        /// lines' markers go, and the markers below move by the change in line count.
         /// </summary>
         private void MoveMarkers(TextPosition at, string removed, int insertedLines, bool toEnd)
         {
             bool afterTerminator = at.Character > 0 || (toEnd && at.Line > 0 && removed.StartsWith("\n"));
             int first = afterTerminator ? at.Line + 1 : at.Line;
             int removedLines = removed.Count(c => c == '\n');
-            int gone = removedLines + (!afterTerminator && toEnd && removed.Length > 0 ? 1 : 0);
+            int gone = removedLines + (!afterTerminator && toEnd && removedLines > 0 ? 1 : 0);
             Markers.RemoveAll(marker => marker.Line >= first && marker.Line < first + gone);
             foreach (LineMarker marker in Markers.Where(marker => marker.Line >= first))
             {

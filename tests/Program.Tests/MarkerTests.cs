@@ -38,12 +38,14 @@ public unsafe class MarkerTests
 
         Call("a\n\nc\nd", (p, n) => SetText(editor, p));
         SetBookmark(editor, 1, true);
-        SetBookmark(editor, 2, true);
+        SetBookmark(editor, 3, true);
         editor.Start();
         DeleteLines(editor, 1, 1);
         CancelTextChange(editor);
+        Call("z", (p, n) => ReplaceLines(editor, 3, 1, p, n));
+        HasBookmark(editor, 3, &has);
         DeleteLines(editor, 2, 2);
-        Assert.Equal(1, editor.Editor.Markers.Single().Line);
+        Assert.True(has && editor.Editor.Markers.Single().Line == 1);
         DeleteLines(editor, 0, 2);
         Assert.Empty(editor.Editor.Markers);
     }

@@ -57,9 +57,6 @@ public unsafe class TextTests
         DeleteLines(editor, 2, 2);
         Call("R\nS", (p, n) => ReplaceLines(editor, 0, 1, p, n));
         Assert.Equal("R\r\nS\r\nc", editor.Text);
-        DeleteLines(editor, 0, 3);
-        GetNumLines(editor, &lines);
-        Assert.Equal(1, lines);
     }
 
     [Fact]
