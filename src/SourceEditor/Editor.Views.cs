@@ -32,6 +32,9 @@ namespace NationalInstruments.CVI.SourceEditor
 
         private TextPosition CaretPosition => Snapshot.OffsetToPosition(ActiveView.Caret);
 
+        /// <summary>A line's height at the zoom level, in pixels.</summary>
+        private double LineHeight => EditorView.LineHeight * ZoomLevel;
+
         internal void SetSelection(TextPositionRange range, SelectionType selectionType, SelectedTextColoring coloring, ViewPlacement placement)
         {
             SetSelection(range, selectionType, coloring, Views[(int) placement]);
@@ -163,8 +166,7 @@ namespace NationalInstruments.CVI.SourceEditor
         internal System.Windows.Rect GetCaretRect()
         {
             TextPosition caret = CaretPosition;
-            double lineHeight = EditorView.LineHeight * ZoomLevel;
-            return new System.Windows.Rect(EditorView.GlyphMarginWidth + caret.Character * EditorView.CharacterWidth * ZoomLevel, (caret.Line - ActiveView.FirstVisibleLine) * lineHeight, 1, lineHeight);
+            return new System.Windows.Rect(EditorView.GlyphMarginWidth + caret.Character * EditorView.CharacterWidth * ZoomLevel, (caret.Line - ActiveView.FirstVisibleLine) * LineHeight, 1, LineHeight);
         }
 
         /// <summary>
@@ -177,7 +179,7 @@ namespace NationalInstruments.CVI.SourceEditor
             ViewPlacement placement = relativeToView ? activeView
                 : IsViewPlacementExistent(ViewPlacement.Bottom) && y >= ViewHeight(ViewPlacement.Top) ? ViewPlacement.Bottom : ViewPlacement.Top;
             double top = relativeToView || placement == ViewPlacement.Top ? 0 : ViewHeight(ViewPlacement.Top);
-            int line = Views[(int) placement].FirstVisibleLine + (int) Math.Floor((y - top) / (EditorView.LineHeight * ZoomLevel));
+            int line = Views[(int) placement].FirstVisibleLine + (int) Math.Floor((y - top) / LineHeight);
             double column = (x - EditorView.GlyphMarginWidth) / (EditorView.CharacterWidth * ZoomLevel);
             exact = false;
             if (line >= Lines.Count)
@@ -331,7 +333,7 @@ namespace NationalInstruments.CVI.SourceEditor
         private void ScrollToLine(int line)
         {
             EditorView view = ActiveView;
-            int count = Math.Max(1, (int) (ViewHeight(activeView) / (EditorView.LineHeight * ZoomLevel)));
+            int count = Math.Max(1, (int) (ViewHeight(activeView) / LineHeight));
             if (line < view.FirstVisibleLine)
             {
                 view.FirstVisibleLine = line;
@@ -350,7 +352,7 @@ namespace NationalInstruments.CVI.SourceEditor
 
         private int VisibleLineCount(ViewPlacement placement)
         {
-            return (int) Math.Ceiling(ViewHeight(placement) / (EditorView.LineHeight * ZoomLevel));
+            return (int) Math.Ceiling(ViewHeight(placement) / LineHeight);
         }
 
         /// <summary>
