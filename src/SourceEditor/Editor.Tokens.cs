@@ -51,7 +51,7 @@ namespace NationalInstruments.CVI.SourceEditor
         /// <summary>The group number of each token id, found once.</summary>
         private static readonly int[] TokenGroups = TokenIds.Select(id => CTokens.GroupNumberFromName(id.ToString())).ToArray();
 
-        /// <summary>Guards the check that a parsed snapshot is current, the store of its tokens and the clearing of the cache.</summary>
+        /// <summary>Guards the check that a parsed snapshot and its language are current, the store of its tokens, the clearing of the cache and the change of language.</summary>
         private readonly object tokenLock = new object();
 
         private volatile bool cLanguage;
@@ -66,8 +66,11 @@ namespace NationalInstruments.CVI.SourceEditor
         /// <summary>"C" turns on the C tokenizer; any other name is plain text, with no tokens.</summary>
         internal void SetLanguage(string language)
         {
-            cLanguage = language == "C";
-            tokenCache = null;
+            lock (tokenLock)
+            {
+                cLanguage = language == "C";
+                tokenCache = null;
+            }
         }
 
         internal void SetTokenReaderPosition(TextPosition position)
@@ -181,7 +184,7 @@ namespace NationalInstruments.CVI.SourceEditor
             }
         }
 
-        /// <summary>What the parse-request dispatcher runs: it fills the cache if the snapshot is still current.</summary>
+        /// <summary>What the parse-request dispatcher runs: it fills the cache if the snapshot and the language it was tokenized in are still current.</summary>
         private void Parse(ITextSnapshot snapshot)
         {
             ParsedSnapshot = snapshot;
@@ -190,7 +193,7 @@ namespace NationalInstruments.CVI.SourceEditor
                 TokenCache tokens = Tokenize(snapshot);
                 lock (tokenLock)
                 {
-                    if (snapshot == Snapshot)
+                    if (snapshot == Snapshot && tokens.CLanguage == cLanguage)
                     {
                         tokenCache = tokens;
                     }
@@ -201,7 +204,8 @@ namespace NationalInstruments.CVI.SourceEditor
         private TokenCache Tokenize(ITextSnapshot snapshot)
         {
             List<Token> tokens = new List<Token>();
-            if (cLanguage)
+            bool isC = cLanguage;
+            if (isC)
             {
                 foreach (Match match in CTokens.Matches(snapshot.GetText(LineTerminator.Newline)))
                 {
@@ -213,7 +217,7 @@ namespace NationalInstruments.CVI.SourceEditor
                     tokens.Add(new Token { Id = id, Start = match.Index, End = match.Index + match.Length });
                 }
             }
-            return new TokenCache { Snapshot = snapshot, Tokens = tokens };
+            return new TokenCache { Snapshot = snapshot, Tokens = tokens, CLanguage = isC };
         }
 
         private sealed class Token
@@ -227,6 +231,7 @@ namespace NationalInstruments.CVI.SourceEditor
         {
             internal ITextSnapshot Snapshot;
             internal List<Token> Tokens;
+            internal bool CLanguage;
         }
     }
 }
