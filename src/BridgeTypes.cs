@@ -1,5 +1,3 @@
-// A ManagedObjectRoot holds any managed object.
-global using ManagedObject = System.Object;
 using System;
 using System.Runtime.InteropServices;
 

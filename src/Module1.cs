@@ -125,11 +125,11 @@ internal partial class Module1
     /// A zero or freed handle makes the GCHandle cast throw.
     /// </summary>
     [SecuritySafeCritical]
-    internal static unsafe ManagedObject GetManagedObject(ManagedObjectRoot* root)
+    internal static unsafe object GetManagedObject(ManagedObjectRoot* root)
     {
         IntPtr pointer = new IntPtr(*((int*) root));
         GCHandle handle = (GCHandle) pointer;
-        return (ManagedObject) handle.Target;
+        return handle.Target;
     }
 
     /// <summary>
