@@ -1042,11 +1042,11 @@ internal partial class Module1
         return Result.Success;
     }
 
-    internal static unsafe Result ShowDataTooltip(SourceEditorHandle* editorHandle, char* expression, char* value, [MarshalAs(UnmanagedType.U1)] bool option1, [MarshalAs(UnmanagedType.U1)] bool option2, [MarshalAs(UnmanagedType.U1)] bool option3, Position* position)
+    internal static unsafe Result ShowDataTooltip(SourceEditorHandle* editorHandle, char* expression, char* value, [MarshalAs(UnmanagedType.U1)] bool editMode, [MarshalAs(UnmanagedType.U1)] bool option2, [MarshalAs(UnmanagedType.U1)] bool option3, Position* position)
     {
         ActiproSoftware.Text.TextPosition reference = new ActiproSoftware.Text.TextPosition(position->line, position->character, false);
         GetEditor((EditorRoot*) (((byte*) editorHandle) + 4))
-            .ShowDataTooltip(new string(expression), new string(value), option1, option2, option3, reference);
+            .ShowDataTooltip(new string(expression), new string(value), editMode, option2, option3, reference);
         return Result.Success;
     }
 
@@ -1093,24 +1093,24 @@ internal partial class Module1
         return Result.Success;
     }
 
-    internal static unsafe Result NotifyFunctionPrototypeData(SourceEditorHandle* editorHandle, int first, int second, [MarshalAs(UnmanagedType.U1)] bool option1, [MarshalAs(UnmanagedType.U1)] bool option2)
+    internal static unsafe Result NotifyFunctionPrototypeData(SourceEditorHandle* editorHandle, int currentElement, int second, [MarshalAs(UnmanagedType.U1)] bool option1, [MarshalAs(UnmanagedType.U1)] bool option2)
     {
-        GetEditor((EditorRoot*) (((byte*) editorHandle) + 4)).NotifyFunctionPrototypeData(first, second, option1, option2);
+        GetEditor((EditorRoot*) (((byte*) editorHandle) + 4)).NotifyFunctionPrototypeData(currentElement, second, option1, option2);
         return Result.Success;
     }
 
-    internal static unsafe Result SetOutliningNodeStateForLine(SourceEditorHandle* editorHandle, int line, [MarshalAs(UnmanagedType.U1)] bool option1, [MarshalAs(UnmanagedType.U1)] bool option2)
+    internal static unsafe Result SetOutliningNodeStateForLine(SourceEditorHandle* editorHandle, int line, [MarshalAs(UnmanagedType.U1)] bool expanded, [MarshalAs(UnmanagedType.U1)] bool includeNested)
     {
-        GetEditor((EditorRoot*) (((byte*) editorHandle) + 4)).SetOutliningNodeStateForLine(line, option1, option2);
+        GetEditor((EditorRoot*) (((byte*) editorHandle) + 4)).SetOutliningNodeStateForLine(line, expanded, includeNested);
         return Result.Success;
     }
 
     internal static unsafe Result GetLastClosedBraceBefore(SourceEditorHandle* editorHandle, int line, int character, int count, int* braceLine, int* braceCharacter)
     {
-        ActiproSoftware.Text.TextPosition lastClosedBraceBefore = GetEditor((EditorRoot*) (((byte*) editorHandle) + 4))
+        ActiproSoftware.Text.TextPosition brace = GetEditor((EditorRoot*) (((byte*) editorHandle) + 4))
             .GetLastClosedBraceBefore(line, character, count);
-        *braceLine = lastClosedBraceBefore.Line;
-        *braceCharacter = lastClosedBraceBefore.Character;
+        *braceLine = brace.Line;
+        *braceCharacter = brace.Character;
         return Result.Success;
     }
 
@@ -1157,12 +1157,12 @@ internal partial class Module1
     /// range is overwritten. When nothing is found it receives the default (zero) range, so callers
     /// cannot tell "no match" from a match at the very start by the range alone.
     /// </summary>
-    internal static unsafe Result FindNext(SourceEditorHandle* editorHandle, char* text, [MarshalAs(UnmanagedType.U1)] bool option1, [MarshalAs(UnmanagedType.U1)] bool option2, [MarshalAs(UnmanagedType.U1)] bool option3, [MarshalAs(UnmanagedType.U1)] bool option4, [MarshalAs(UnmanagedType.U1)] bool option5, [MarshalAs(UnmanagedType.U1)] bool option6, [MarshalAs(UnmanagedType.U1)] bool option7, TextRange* range)
+    internal static unsafe Result FindNext(SourceEditorHandle* editorHandle, char* text, [MarshalAs(UnmanagedType.U1)] bool matchCase, [MarshalAs(UnmanagedType.U1)] bool matchWholeWord, [MarshalAs(UnmanagedType.U1)] bool searchUp, [MarshalAs(UnmanagedType.U1)] bool regularExpression, [MarshalAs(UnmanagedType.U1)] bool wildcards, [MarshalAs(UnmanagedType.U1)] bool inSelection, [MarshalAs(UnmanagedType.U1)] bool wrap, TextRange* range)
     {
         ActiproSoftware.Text.Searching.ISearchResultSet set;
         ActiproSoftware.Text.TextPositionRange foundRange = default(ActiproSoftware.Text.TextPositionRange);
         ActiproSoftware.Text.TextPosition startPosition = new ActiproSoftware.Text.TextPosition(range->start.line, range->start.character, false);
-        set = GetEditor((EditorRoot*) (((byte*) editorHandle) + 4)).FindNext(new string(text), option1, option2, option3, option4, option5, option6, option7, startPosition);
+        set = GetEditor((EditorRoot*) (((byte*) editorHandle) + 4)).FindNext(new string(text), matchCase, matchWholeWord, searchUp, regularExpression, wildcards, inSelection, wrap, startPosition);
         if ((set != null) && (set.Results.Count > 0))
         {
             // Only the first result is reported, even if the search returned several.
@@ -1177,11 +1177,11 @@ internal partial class Module1
     /// The count is nonzero only when the first replacement's range still exists. If that range has
     /// been deleted, the whole result set is reported as zero replacements.
     /// </summary>
-    internal static unsafe Result ReplaceAll(SourceEditorHandle* editorHandle, char* findText, char* replaceText, [MarshalAs(UnmanagedType.U1)] bool option1, [MarshalAs(UnmanagedType.U1)] bool option2, [MarshalAs(UnmanagedType.U1)] bool option3, [MarshalAs(UnmanagedType.U1)] bool option4, [MarshalAs(UnmanagedType.U1)] bool option5, int* replacedCount)
+    internal static unsafe Result ReplaceAll(SourceEditorHandle* editorHandle, char* findText, char* replaceText, [MarshalAs(UnmanagedType.U1)] bool matchCase, [MarshalAs(UnmanagedType.U1)] bool matchWholeWord, [MarshalAs(UnmanagedType.U1)] bool regularExpression, [MarshalAs(UnmanagedType.U1)] bool wildcards, [MarshalAs(UnmanagedType.U1)] bool inSelection, int* replacedCount)
     {
         ActiproSoftware.Text.Searching.ISearchResultSet set;
         int count = 0;
-        set = GetEditor((EditorRoot*) (((byte*) editorHandle) + 4)).ReplaceAll(new string(findText), new string(replaceText), option1, option2, option3, option4, option5);
+        set = GetEditor((EditorRoot*) (((byte*) editorHandle) + 4)).ReplaceAll(new string(findText), new string(replaceText), matchCase, matchWholeWord, regularExpression, wildcards, inSelection);
         if ((set != null) && (set.Results.Count > 0))
         {
             ActiproSoftware.Text.TextSnapshotRange replaceSnapshotRange = set.Results[0].ReplaceSnapshotRange;
@@ -1418,18 +1418,18 @@ internal partial class Module1
     /// </summary>
     internal static unsafe int[] ToIntArray(int* values, int count)
     {
-        int[] numArray = new int[count];
+        int[] array = new int[count];
         int index = 0;
         if (0 < count)
         {
             do
             {
-                numArray[index] = values[index];
+                array[index] = values[index];
                 index++;
             }
             while (index < count);
         }
-        return numArray;
+        return array;
     }
 
     /// <summary>

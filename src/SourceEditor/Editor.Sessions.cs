@@ -55,12 +55,12 @@ namespace NationalInstruments.CVI.SourceEditor
             Prototype = new Session { Position = CaretPosition, Items = prototypeElements.ToList() };
         }
 
-        /// <summary>Makes first the open session's current element and keeps the other values on it.</summary>
-        internal void NotifyFunctionPrototypeData(int first, int second, bool option1, bool option2)
+        /// <summary>Sets the open session's current element and keeps the other values on it.</summary>
+        internal void NotifyFunctionPrototypeData(int currentElement, int second, bool option1, bool option2)
         {
             if (Prototype != null)
             {
-                Prototype.Current = first;
+                Prototype.Current = currentElement;
                 Prototype.Values = new object[] { second, option1, option2 };
             }
         }
@@ -80,10 +80,9 @@ namespace NationalInstruments.CVI.SourceEditor
             FunctionHelp = null;
         }
 
-        /// <summary>option1 opens it in edit mode.</summary>
-        internal void ShowDataTooltip(string expression, string value, bool option1, bool option2, bool option3, TextPosition position)
+        internal void ShowDataTooltip(string expression, string value, bool editMode, bool option2, bool option3, TextPosition position)
         {
-            DataTooltip = new Session { Position = position, Items = new List<string> { expression, value }, Values = new object[] { option1, option2, option3 } };
+            DataTooltip = new Session { Position = position, Items = new List<string> { expression, value }, Values = new object[] { editMode, option2, option3 } };
         }
 
         internal bool DataTooltipEditModeOn()

@@ -133,10 +133,10 @@ namespace NationalInstruments.CVI.SourceEditor
         }
 
         /// <summary>
-        /// Expands (option1) or collapses the { } node that starts on the line and spans lines, and
-        /// with option2 the nodes nested in it too.
+        /// Expands or collapses the { } node that starts on the line and spans lines, and
+        /// with includeNested the nodes nested in it too.
         /// </summary>
-        internal void SetOutliningNodeStateForLine(int line, bool option1, bool option2)
+        internal void SetOutliningNodeStateForLine(int line, bool expanded, bool includeNested)
         {
             TokenCache cache = Tokens;
             List<Token[]> nodes = Pairs(cache.Tokens).Where(pair => pair[0].Id == TokenId.OpenBrace
@@ -146,9 +146,9 @@ namespace NationalInstruments.CVI.SourceEditor
             {
                 return;
             }
-            foreach (Token[] pair in nodes.Where(pair => pair == node || (option2 && pair[0].Start > node[0].Start && pair[1].End < node[1].End)))
+            foreach (Token[] pair in nodes.Where(pair => pair == node || (includeNested && pair[0].Start > node[0].Start && pair[1].End < node[1].End)))
             {
-                if (option1)
+                if (expanded)
                 {
                     CollapsedNodes.Remove(pair[0].Start);
                 }
