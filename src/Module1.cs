@@ -260,7 +260,7 @@ internal partial class Module1
                 // Every editor entry point finds the managed Editor through the GCHandle root at
                 // byte offset 4 of the native handle.
                 NationalInstruments.CVI.SourceEditor.Editor editor = GetEditor((EditorRoot*) (((byte*) editorHandle) + 4));
-                snapshotHandle = ConstructSnapshotHandle(memory, ((ActiproSoftware.Text.Implementation.TextDocumentBase) editor.Document).CurrentSnapshot);
+                snapshotHandle = ConstructSnapshotHandle(memory, editor.Document.CurrentSnapshot);
                 constructed = true;
             }
             else
@@ -581,7 +581,7 @@ internal partial class Module1
     internal static unsafe Result SetSelection(SourceEditorHandle* editorHandle, TextRange* range, SelectionType selectionType, SelectedTextColoring coloring)
     {
         ActiproSoftware.Text.TextPositionRange positionRange = new ActiproSoftware.Text.TextPositionRange(range->start.line, range->start.character, range->end.line, range->end.character);
-        GetEditor((EditorRoot*) (((byte*) editorHandle) + 4)).SetSelection(positionRange, selectionType, coloring, (ActiproSoftware.Windows.Controls.SyntaxEditor.IEditorView) null);
+        GetEditor((EditorRoot*) (((byte*) editorHandle) + 4)).SetSelection(positionRange, selectionType, coloring, null);
         return Result.Success;
     }
 
@@ -744,9 +744,9 @@ internal partial class Module1
     internal static unsafe Result HitTest(SourceEditorHandle* editorHandle, [MarshalAs(UnmanagedType.U1)] bool relativeToView, int x, int y, SourceLocationType* locationType, Position* position, bool* exactHit)
     {
         bool isExact;
-        ActiproSoftware.Text.TextPosition hitPosition = default(ActiproSoftware.Text.TextPosition);
+        ActiproSoftware.Text.TextPosition hitPosition;
         NationalInstruments.CVI.SourceEditor.Editor editor = GetEditor((EditorRoot*) (((byte*) editorHandle) + 4));
-        *((int*) locationType) = (int) editor.GetHitTestResult(relativeToView, x, y, out hitPosition, out isExact);
+        *locationType = editor.GetHitTestResult(relativeToView, x, y, out hitPosition, out isExact);
         if (position != null)
         {
             position->line = hitPosition.Line;
@@ -977,7 +977,7 @@ internal partial class Module1
             NationalInstruments.CVI.SourceEditor.Editor editor = GetEditor((EditorRoot*) (((byte*) editorHandle) + 4));
             // Positions are converted to offsets against the current snapshot, so they must
             // describe the document as it is now, not an earlier version.
-            ActiproSoftware.Text.TextRange item = ActiproSoftware.Text.TextRange.FromSpan(((ActiproSoftware.Text.Implementation.TextDocumentBase) editor.Document).CurrentSnapshot.PositionToOffset(position), length);
+            ActiproSoftware.Text.TextRange item = ActiproSoftware.Text.TextRange.FromSpan(editor.Document.CurrentSnapshot.PositionToOffset(position), length);
             ranges.Add(item);
         }
         GetEditor((EditorRoot*) (((byte*) editorHandle) + 4)).SetSemanticHighlight(rangesByLine, new string(styleName));
@@ -1132,7 +1132,7 @@ internal partial class Module1
     /// </summary>
     internal static unsafe Result GetRangeForNextTokenWithId(SourceEditorHandle* editorHandle, [MarshalAs(UnmanagedType.U1)] bool forward, int tokenId, TextRange* range, bool* found)
     {
-        ActiproSoftware.Text.TextPositionRange tokenRange = default(ActiproSoftware.Text.TextPositionRange);
+        ActiproSoftware.Text.TextPositionRange tokenRange;
         NationalInstruments.CVI.SourceEditor.Editor editor = GetEditor((EditorRoot*) (((byte*) editorHandle) + 4));
         *found = editor.GetRangeForNextTokenWithId(forward, tokenId, out tokenRange);
         CopyRange(tokenRange, range);
@@ -1159,15 +1159,13 @@ internal partial class Module1
     /// </summary>
     internal static unsafe Result FindNext(SourceEditorHandle* editorHandle, char* text, [MarshalAs(UnmanagedType.U1)] bool matchCase, [MarshalAs(UnmanagedType.U1)] bool matchWholeWord, [MarshalAs(UnmanagedType.U1)] bool searchUp, [MarshalAs(UnmanagedType.U1)] bool regularExpression, [MarshalAs(UnmanagedType.U1)] bool wildcards, [MarshalAs(UnmanagedType.U1)] bool inSelection, [MarshalAs(UnmanagedType.U1)] bool wrap, TextRange* range)
     {
-        ActiproSoftware.Text.Searching.ISearchResultSet set;
         ActiproSoftware.Text.TextPositionRange foundRange = default(ActiproSoftware.Text.TextPositionRange);
         ActiproSoftware.Text.TextPosition startPosition = new ActiproSoftware.Text.TextPosition(range->start.line, range->start.character, false);
-        set = GetEditor((EditorRoot*) (((byte*) editorHandle) + 4)).FindNext(new string(text), matchCase, matchWholeWord, searchUp, regularExpression, wildcards, inSelection, wrap, startPosition);
+        ActiproSoftware.Text.Searching.ISearchResultSet set = GetEditor((EditorRoot*) (((byte*) editorHandle) + 4)).FindNext(new string(text), matchCase, matchWholeWord, searchUp, regularExpression, wildcards, inSelection, wrap, startPosition);
         if ((set != null) && (set.Results.Count > 0))
         {
             // Only the first result is reported, even if the search returned several.
-            ActiproSoftware.Text.TextSnapshotRange findSnapshotRange = set.Results[0].FindSnapshotRange;
-            foundRange = findSnapshotRange.PositionRange;
+            foundRange = set.Results[0].FindSnapshotRange.PositionRange;
         }
         CopyRange(foundRange, range);
         return Result.Success;
@@ -1179,21 +1177,14 @@ internal partial class Module1
     /// </summary>
     internal static unsafe Result ReplaceAll(SourceEditorHandle* editorHandle, char* findText, char* replaceText, [MarshalAs(UnmanagedType.U1)] bool matchCase, [MarshalAs(UnmanagedType.U1)] bool matchWholeWord, [MarshalAs(UnmanagedType.U1)] bool regularExpression, [MarshalAs(UnmanagedType.U1)] bool wildcards, [MarshalAs(UnmanagedType.U1)] bool inSelection, int* replacedCount)
     {
-        ActiproSoftware.Text.Searching.ISearchResultSet set;
         int count = 0;
-        set = GetEditor((EditorRoot*) (((byte*) editorHandle) + 4)).ReplaceAll(new string(findText), new string(replaceText), matchCase, matchWholeWord, regularExpression, wildcards, inSelection);
+        ActiproSoftware.Text.Searching.ISearchResultSet set = GetEditor((EditorRoot*) (((byte*) editorHandle) + 4)).ReplaceAll(new string(findText), new string(replaceText), matchCase, matchWholeWord, regularExpression, wildcards, inSelection);
         if ((set != null) && (set.Results.Count > 0))
         {
-            ActiproSoftware.Text.TextSnapshotRange replaceSnapshotRange = set.Results[0].ReplaceSnapshotRange;
-            ActiproSoftware.Text.TextRange textRange = replaceSnapshotRange.TextRange;
-            if (!textRange.IsDeleted)
+            if (!set.Results[0].ReplaceSnapshotRange.TextRange.IsDeleted)
             {
                 count = set.Results.Count;
             }
-        }
-        else
-        {
-            count = 0;
         }
         *replacedCount = count;
         return Result.Success;
@@ -1305,15 +1296,11 @@ internal partial class Module1
     /// </summary>
     internal static unsafe void ResetView(ViewAutoRoot* root, ViewHost view)
     {
-        if ((object) GetView((ViewRoot*) root) != (object) view)
+        if (GetView((ViewRoot*) root) != view)
         {
             if (GetView((ViewRoot*) root) != null)
             {
-                IDisposable disposable = GetView((ViewRoot*) root);
-                if (disposable != null)
-                {
-                    disposable.Dispose();
-                }
+                GetView((ViewRoot*) root).Dispose();
             }
             // Retargets the existing GCHandle rather than allocating a new one, so the root must
             // already hold a valid handle.
@@ -1615,25 +1602,25 @@ internal partial class Module1
     /// </summary>
     internal static unsafe Result SetEditorPreference(PreferencesHandle* preferencesHandle, char* name, [MarshalAs(UnmanagedType.U1)] bool value)
     {
-        GetPreferences((PreferencesRoot*) (((byte*) preferencesHandle) + 4)).SetEditorPreference(new string(name), (object) value);
+        GetPreferences((PreferencesRoot*) (((byte*) preferencesHandle) + 4)).SetEditorPreference(new string(name), value);
         return Result.Success;
     }
 
     internal static unsafe Result SetEditorPreference(PreferencesHandle* preferencesHandle, char* name, int value)
     {
-        GetPreferences((PreferencesRoot*) (((byte*) preferencesHandle) + 4)).SetEditorPreference(new string(name), (object) value);
+        GetPreferences((PreferencesRoot*) (((byte*) preferencesHandle) + 4)).SetEditorPreference(new string(name), value);
         return Result.Success;
     }
 
     internal static unsafe Result SetEditorPreference(PreferencesHandle* preferencesHandle, char* name, double value)
     {
-        GetPreferences((PreferencesRoot*) (((byte*) preferencesHandle) + 4)).SetEditorPreference(new string(name), (object) value);
+        GetPreferences((PreferencesRoot*) (((byte*) preferencesHandle) + 4)).SetEditorPreference(new string(name), value);
         return Result.Success;
     }
 
     internal static unsafe Result SetEditorPreference(PreferencesHandle* preferencesHandle, char* name, char* value)
     {
-        GetPreferences((PreferencesRoot*) (((byte*) preferencesHandle) + 4)).SetEditorPreference(new string(name), (object) new string(value));
+        GetPreferences((PreferencesRoot*) (((byte*) preferencesHandle) + 4)).SetEditorPreference(new string(name), new string(value));
         return Result.Success;
     }
 
@@ -1657,7 +1644,7 @@ internal partial class Module1
 
     internal static unsafe Result SetPrintingPreference(PreferencesHandle* preferencesHandle, char* name, [MarshalAs(UnmanagedType.U1)] bool value)
     {
-        GetPreferences((PreferencesRoot*) (((byte*) preferencesHandle) + 4)).SetPrintingPreference(new string(name), (object) value);
+        GetPreferences((PreferencesRoot*) (((byte*) preferencesHandle) + 4)).SetPrintingPreference(new string(name), value);
         return Result.Success;
     }
 
