@@ -1216,11 +1216,11 @@ internal partial class Module1
     {
         System.Windows.Media.Visual visual = GetEditor((EditorRoot*) (((byte*) editorHandle) + 4)).CreateView(new EditorEventHandlers(callbacks));
         ViewHost view = new ViewHost(nativeView, visual, viewIndex);
-        SourceEditorHandle* viewRoot = (SourceEditorHandle*) (((byte*) editorHandle) + 12);
+        ViewRoot* viewRoot = (ViewRoot*) (((byte*) editorHandle) + 12);
         ResetView((ViewAutoRoot*) viewRoot, view);
         // Reads the view back through the root, so the native handle returned always matches what
         // the root now holds.
-        ViewHost currentView = GetView((ViewRoot*) viewRoot);
+        ViewHost currentView = GetView(viewRoot);
         *((int*) viewHandle) = currentView.GetNativeView();
         return Result.Success;
     }
@@ -1236,8 +1236,8 @@ internal partial class Module1
     /// </summary>
     internal static unsafe Result DestroyView(SourceEditorHandle* editorHandle)
     {
-        SourceEditorHandle* viewRoot = (SourceEditorHandle*) (((byte*) editorHandle) + 12);
-        if (GetView((ViewRoot*) viewRoot) != null)
+        ViewRoot* viewRoot = (ViewRoot*) (((byte*) editorHandle) + 12);
+        if (GetView(viewRoot) != null)
         {
             // The editor tears down its view before the host is disposed, so the host never
             // outlives the editor's visual.
@@ -1448,7 +1448,7 @@ internal partial class Module1
         uint count = (uint) (((byte*) last) - ((byte*) first));
         MoveMemory(destination, first, count);
         // Returns one past the last copied entry, so consecutive copies can be chained.
-        return (SnippetEntry*) (((byte*) destination) + ((int) count));
+        return (SnippetEntry*) (((byte*) destination) + count);
     }
 
     internal static unsafe Result DisposeParseRequestsDispatcher(ManagerHandle* manager)
