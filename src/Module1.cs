@@ -977,8 +977,7 @@ internal partial class Module1
             NationalInstruments.CVI.SourceEditor.Editor editor = GetEditor((EditorRoot*) (((byte*) editorHandle) + 4));
             // Positions are converted to offsets against the current snapshot, so they must
             // describe the document as it is now, not an earlier version.
-            ActiproSoftware.Text.TextRange item = ActiproSoftware.Text.TextRange.FromSpan(editor.Document.CurrentSnapshot.PositionToOffset(position), length);
-            ranges.Add(item);
+            ranges.Add(ActiproSoftware.Text.TextRange.FromSpan(editor.Document.CurrentSnapshot.PositionToOffset(position), length));
         }
         GetEditor((EditorRoot*) (((byte*) editorHandle) + 4)).SetSemanticHighlight(rangesByLine, new string(styleName));
         return Result.Success;
